@@ -38,7 +38,7 @@ public class ItemListTile : MonoBehaviour
 	{
 		SoundSFX.Play (SFXIndex.Click);
 
-		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetworkStatus.None) {
+		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == CurrentNetworkStatus.Offline) {
 			MonoSingleton<PopupManager>.Inst.Open (PopupType.PopupNetworkOffline);
 		}
 		else {

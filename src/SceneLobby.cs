@@ -44,6 +44,10 @@ public class SceneLobby : SceneClass
 				MonoSingleton<LocalizingStringManager>.Inst.SetLangValue (ui.TextDesc, "POPUP_UPDATED_V_1_3_0");
 			}
 		}
+		if (PlayerPrefsX.GetInt (this.KEY_GDPR_NOTICE, 0) == 0 && FindObjectOfType<UIPopupGDPR> () == null)
+		{
+			MonoSingleton<PopupManager>.Inst.Open (PopupType.PopupGDPR, null, null, CheckGDPRNotice);
+		}
 		// Written on every show, first players included, so the notice cannot appear on any later
 		// visit.
 		PlayerPrefs.SetString ("PrevAppVersion", "1.3.0");

@@ -1,5 +1,4 @@
 using Soltario;
-using SVGImporter;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -15,6 +15,10 @@ public class SoundKeyManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
+        _audioClips = new Dictionary<string, AudioClip>();
+        foreach (AudioClip clip in sounds)
+            _audioClips[clip.name] = clip;
+        onPlayRequested += playKey;
     }
 
     /// <summary>

@@ -127,7 +127,7 @@ public class UILobby : MonoBehaviour
             if (Input.GetTouch(0).phase == TouchPhase.Began)
             {
                 // Fires on every new first touch while the lobby is active, not only once.
-                MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(StepOfInitialLaunchFunnel.Reached_Home_View);
+                MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._03FirstTimeTouched);
             }
         }
 	}
@@ -227,7 +227,7 @@ public class UILobby : MonoBehaviour
         {
             // The select button shows only for an unlocked tile. selectedTileIndex must be a valid
             // index into listTileSheetData.
-            if (MonoSingleton<TileData>.Inst.listTileSheetData[uiTileSelector.selectedTileIndex].LockType == TileData.TileLockType.NoneLock)
+            if (MonoSingleton<TileData>.Inst.listTileSheetData[uiTileSelector.selectedTileIndex].LockType == TileData.TileLockType.Free)
             {
                 uiTileSelector.objSelectedButton.SetActive(true);
             }

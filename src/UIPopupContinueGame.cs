@@ -157,7 +157,7 @@ public class UIPopupContinueGame : Popup
 			StopCoroutine(decreaseTime);
 		}
 
-		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetworkStatus.None)
+		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == CurrentNetworkStatus.Offline)
 		{
 			MonoSingleton<PopupManager>.Inst.Open (PopupType.PopupNetworkOffline, null, null, DecreaseTime);
 		}

@@ -329,7 +329,7 @@ public class UIPopupGameResult : Popup
     {
 		SoundSFX.Play(SFXIndex.Click);
 
-		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetworkStatus.None)
+		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == CurrentNetworkStatus.Offline)
 		{
 			MonoSingleton<PopupManager>.Inst.Open (PopupType.PopupNetworkOffline);
 		}

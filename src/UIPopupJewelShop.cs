@@ -176,6 +176,7 @@ public class UIPopupJewelShop : Popup
 
     private void OnPressRestorePurchaseOKButton()
     {
+        MonoSingleton<IAPManager>.Inst.RestorePurchases();
     }
     
 }

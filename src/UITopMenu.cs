@@ -26,7 +26,7 @@ public class UITopMenu : MonoSingleton<UITopMenu>
     {
         SoundSFX.Play(SFXIndex.Click);
 
-        if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == NetworkReachability.NotReachable)
+        if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == CurrentNetworkStatus.Offline)
         {
             MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline);
         }

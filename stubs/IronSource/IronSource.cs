@@ -1,0 +1,49 @@
+// Stand-in for the IronSource ads SDK (IronSource.Agent, IronSourceEvents): every ad is ready and always completes.
+using System;
+using UnityEngine;
+
+public class IronSource
+{
+    public static readonly IronSource Agent = new IronSource();
+
+    public bool isRewardedVideoAvailable() { return true; }
+
+    public void showRewardedVideo()
+    {
+        Debug.Log("IronSource.showRewardedVideo");
+        IronSourceEvents.RewardedVideoWatched(new IronSourcePlacement());
+    }
+
+    public bool isInterstitialReady() { return true; }
+
+    public void showInterstitial()
+    {
+        Debug.Log("IronSource.showInterstitial");
+        IronSourceEvents.InterstitialShown();
+    }
+}
+
+public static class IronSourceEvents
+{
+    public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
+    public static event Action onRewardedVideoAdClosedEvent;
+    public static event Action onInterstitialAdShowSucceededEvent;
+    public static event Action onInterstitialAdClosedEvent;
+
+    internal static void RewardedVideoWatched(IronSourcePlacement p)
+    {
+        onRewardedVideoAdRewardedEvent?.Invoke(p);
+        onRewardedVideoAdClosedEvent?.Invoke();
+    }
+
+    internal static void InterstitialShown()
+    {
+        onInterstitialAdShowSucceededEvent?.Invoke();
+        onInterstitialAdClosedEvent?.Invoke();
+    }
+}
+
+public class IronSourcePlacement
+{
+    internal IronSourcePlacement() { }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity's UnityEngine.AudioSource (headless engine stand-in): no audio; plays are logged.
+namespace UnityEngine
+{
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public void Play() { Debug.Log("AudioSource.Play " + (clip ? clip.name : "null")); }
+        public void PlayOneShot(AudioClip clip) { Debug.Log("AudioSource.PlayOneShot " + (clip ? clip.name : "null")); }
+    }
+}
