@@ -15,6 +15,8 @@ public static class Host
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
             if (line.Trim().Length > 0) Run(line.Trim());
+        // The end of the commands ends the app, as the player leaving it would.
+        if (!Engine.QuitRequested) Application.Quit();
         return 0;
     }
 
@@ -184,7 +186,11 @@ public static class Host
         if (player != null) Console.WriteLine("jewels: " + player.JewelCount);
         Console.WriteLine("popups: " + string.Join(", ", Active<Popup>().Select(p => p.name)));
         foreach (var text in Active<Text>())
-            if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("  " + Path(text.transform) + ": " + text.text);
+            if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("  " + Path(text.transform) + ": " + text.text + (text.font ? " [font " + text.font.name + "]" : ""));
+        var game = Game;
+        Console.WriteLine("sprites: " + string.Join(", ", Active<Image>().Where(i => i.sprite && (game == null || !i.transform.IsChildOf(game.tileRowContainer))).Select(i => i.name + "=" + i.sprite.name)));
+        if (game != null)
+            Console.WriteLine("game: playing=" + game.isPlaying + " bonus=" + game.isBonusPlaying + " score=" + game.curScore + " tier=" + game.tier + " bpm=" + game.curBPM + " clearRow=" + game.clearRow + " retries=" + game.retryCount + " jewelsSaved=" + game.savedJewel);
     }
 
     static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }

@@ -211,11 +211,12 @@ public static class Scenes
             lobby.ObjListMenus = new[] { lobby.scrollRectMusic.gameObject, lobby.scrollRectLike.gameObject };
             lobby.scrollRectLike.gameObject.SetActive(false);
             lobby.ToggleTabMenu = new[] { Add<Toggle>(t, "ToggleMusic"), Add<Toggle>(t, "ToggleLike") };
-            lobby.ToggleTabMenu[0].isOn = true;
-            for (int i = 0; i < 2; i++)
+            lobby.ToggleTabMenu[1].isOn = false;
+            var group = lobby.gameObject.AddComponent<ToggleGroup>();
+            foreach (var toggle in lobby.ToggleTabMenu)
             {
-                var other = lobby.ToggleTabMenu[1 - i];
-                BindToggle(lobby.ToggleTabMenu[i], on => { if (on) other.isOn = false; lobby.OnPressToggleTabMenu(on); });
+                toggle.group = group;
+                BindToggle(toggle, lobby.OnPressToggleTabMenu);
             }
 
             var sel = lobby.uiTileSelector = Add<UITileSelector>(lobby.scrollRectTile.transform, "UITileSelector", Width, 400);
@@ -376,6 +377,7 @@ public static class Scenes
             result.prefabEffStar = prefabs["EffStar"];
             result.prefabEffCrown = prefabs["EffCrown"];
             result.ToggleLikeSong = Add<Toggle>(p.transform, "ToggleLikeSong");
+            result.ToggleLikeSong.isOn = false;
             BindToggle(result.ToggleLikeSong, result.OnPressToggleLike);
             FillViews(result);
             Bind(result.btnRecommedSongPlay, result.OnPressButtonRecommendSongPlay);

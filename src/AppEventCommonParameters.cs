@@ -53,17 +53,12 @@ public static class AppEventCommonParameters
         {
             param[type.ToString()] = GetValue(type);
         }
-
-        // Jewel events set the balance just before they change it; every other event sees the
-        // current one.
-        AppEventManager.m_TempBox.jewelBalanceBeforeEvent = MonoSingleton<PlayerDataManager>.Inst.JewelCount;
     }
 
     static object GetValue(AppEventCommonParam.ParamType type)
     {
         var player = MonoSingleton<PlayerDataManager>.Inst;
         var appEvent = MonoSingleton<AppEventManager>.Inst;
-        var curMusic = MonoSingleton<SongParser>.Inst.curMusic;
 
         switch (type)
         {
@@ -83,7 +78,9 @@ public static class AppEventCommonParameters
             case AppEventCommonParam.ParamType.DID_PLAYER_EVER_PAY: return PlayerPrefsX.GetBool(appEvent.KEY_DID_PLAYER_EVER_PAY) ? "YES" : "NO";
             case AppEventCommonParam.ParamType.FAVORITE_SONG_TITLE: return GetFavoriteSongTitle();
             // curMusic.playCount already counts the play that is starting or ending.
-            case AppEventCommonParam.ParamType.PLAY_COUNT_THIS_SONG_BEFORE: return curMusic != null ? Mathf.Max(curMusic.playCount - 1, 0) : 0;
+            case AppEventCommonParam.ParamType.PLAY_COUNT_THIS_SONG_BEFORE:
+                var curMusic = MonoSingleton<SongParser>.Inst.curMusic;
+                return curMusic != null ? Mathf.Max(curMusic.playCount - 1, 0) : 0;
             case AppEventCommonParam.ParamType.IS_FIRST_SESSION: return player.IsFirstSession ? "YES" : "NO";
             case AppEventCommonParam.ParamType.NEEDED_JEWELS_FOR_WHAT: return appEvent.GetLogTypeString(AppEventManager.m_TempBox.jewelCategory.ToString());
             case AppEventCommonParam.ParamType.PLAYER_TOTAL_REWARD_AD_COUNT: return AppEventManager.m_TempBox.RewardAdCount;

@@ -36,7 +36,7 @@ namespace UnityEngine.UI
         readonly ToggleEvent m_OnValueChanged = new ToggleEvent();
         public ToggleEvent onValueChanged { get { return m_OnValueChanged; } }
         public ToggleGroup group;
-        [SerializeField] bool m_IsOn;
+        [SerializeField] bool m_IsOn = true;
 
         public bool isOn
         {

@@ -57,6 +57,8 @@ namespace UnityEngine
             m_parent.children.Insert(Mathf.Min(index, m_parent.children.Count), this);
         }
 
+        public bool IsChildOf(Transform p) { return this == p || m_parent != null && m_parent.IsChildOf(p); }
+
         public Transform Find(string n)
         {
             foreach (var c in children) if (c.name == n) return c;
