@@ -14,11 +14,15 @@ public sealed class Session : IDisposable
     readonly StringWriter output = new StringWriter();
     readonly TextWriter console = Console.Out;
 
+    /// <summary>Runs once after the prefs are cleared, before the next session starts: a prior state.</summary>
+    public static Action Prefs;
+
     public Session(params string[] args)
     {
         Engine.Reset();
         PlayerPrefs.FilePath = null;
         PlayerPrefs.DeleteAll();
+        if (Prefs != null) { Prefs(); Prefs = null; }
         Application.systemLanguage = SystemLanguage.English;
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Application.targetFrameRate = -1;
