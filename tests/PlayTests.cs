@@ -36,4 +36,33 @@ public class PlayTests
             Assert.Equal(2, PlayerPrefsX.GetIntArray("ListPlayCount")[0]);
         }
     }
+    [Theory]
+    [InlineData(0.6f, 3)]  // a long tile of 2 rows held to its end: 2n-1
+    [InlineData(0.1f, 1)]  // released within its first row
+    public void StartScrollsAtTheSongsBpmAndTapsHoldsAndAWrongTapScore(float hold, int points)
+    {
+        using (var s = Start(false))
+        {
+            var gm = Gm;
+            var y = gm.tileRowContainer.localPosition.y;
+            s.Run("wait 0.5");
+            Assert.Equal(y, gm.tileRowContainer.localPosition.y);
+            s.Run("click ButtonStart", "wait 0.5");
+            Assert.True(gm.isPlaying);
+            Assert.Equal(-570, gm.tileRowContainer.localPosition.y - y, 1);  // 120 BPM: a row of 285 each 0.25 s
+            Assert.Contains(gm.tileRowContainer.GetComponentsInChildren<TileRow>(), r => r.currentRow == 7);
+            s.Run("tap");
+            Assert.Equal(0, gm.clearRow);  // the double tile's other half is left
+            s.Run("tap", "play 13");
+            Assert.Equal(15, gm.curScore);
+            s.Run("hold " + hold, "wait 0.05");
+            Assert.Equal(15 + points, gm.curScore);
+            Assert.Equal(16, gm.clearRow);
+            var row = Row(16);
+            s.Run("tap wrong");
+            Assert.Contains(row.tiles, t => !t.isTargetTile && t.tileImage.color == Color.red);
+            Assert.False(gm.isPlaying);
+            Assert.Contains("SFX C1", s.Log);
+        }
+    }
 }
