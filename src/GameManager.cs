@@ -256,7 +256,7 @@ public class GameManager : MonoSingleton<GameManager> {
         if (upgradeTier != null) {
             StopCoroutine(upgradeTier);
         }
-        StartCoroutine(ProcessShowingTextDesc(MonoSingleton<LocalizingStringManager>.Inst.GetLangValue("GAME_TEXT_BONUS_TIME")));
+        StartCoroutine(ProcessShowingTextDesc("GAME_TEXT_BONUS_TIME"));
         UIJewel.SetActive(true);
         
         UITier.SetActive(false);
@@ -344,7 +344,7 @@ public class GameManager : MonoSingleton<GameManager> {
         createdNoteRow = prevCreatedNotedRows;
         tileRowContainer.transform.localPosition = prevPosition;
 
-        StartCoroutine(ProcessShowingTextDesc(MonoSingleton<LocalizingStringManager>.Inst.GetLangValue("GAME_TEXT_ENDLESS_TIME")));
+        StartCoroutine(ProcessShowingTextDesc("GAME_TEXT_ENDLESS_TIME"));
         UIJewel.SetActive(false);
     }
 

@@ -65,4 +65,39 @@ public class PlayTests
             Assert.Contains("SFX C1", s.Log);
         }
     }
+    [Fact]
+    public void SongOneRaisesTiersAtItsMarkersThenBonusTimeThenTheResult()
+    {
+        using (var s = Start())
+        {
+            var gm = Gm;
+            // rows played to each marker; tier reached; jewels saved 3, 4, 5; BPM + 10 a tier
+            foreach (var step in new[] { new[] { 15, 0, 3, 130 }, new[] { 17, 1, 7, 140 }, new[] { 15, 2, 12, 150 } })
+            {
+                s.Run("play " + step[0]);
+                Assert.Equal(new[] { step[1], step[2], step[3] }, new[] { gm.tier, gm.savedJewel, (int)gm.curBPM });
+                Assert.True(gm.ObjTierStar[step[1]].activeSelf);
+            }
+            Assert.Equal(57, gm.curScore);
+            Assert.True(gm.isBonusPlaying);
+            Assert.Contains("TextDesc: Bonus Time!", s.Run("click ButtonPause", "show"));
+            Assert.True(gm.isPlaying);  // no pause in bonus time
+            s.Run("wait 1");
+            var row = gm.tileRowContainer.GetComponentsInChildren<TileRow>().Where(r => r.currentRow > 51).OrderBy(r => r.currentRow).First();
+            row.tiles.First(t => !t.isTargetTile).OnPointerDown(null);  // an empty lane of a bonus row
+            row.tiles.First(t => t.isTargetTile).OnPointerDown(null);
+            s.Run("wait 0.9");
+            Assert.Equal(12, gm.savedJewel);
+            s.Run("wait 0.1");
+            Assert.Equal(13, gm.savedJewel);  // the jewel lands after its flight
+            var counts = s.Log.Split('\n').Where(l => l.StartsWith("bonusTileCOunt = ")).Select(l => int.Parse(l.Substring(17))).ToArray();
+            Assert.True(counts[counts.Length - 2] < 20 && counts.Last() >= 20);  // 20 jewel tiles while the song's tier is below 2
+            var shown = s.Run("wait 6", "show");  // the other jewels missed
+            Assert.Contains("scene: Lobby", shown);
+            Assert.Contains("popups: PopupGameResult", shown);
+            Assert.DoesNotContain("PopupContinueGame", s.Log);
+            Assert.Contains("JEWEL_REWARDED=13", Event(s, "GAME_ENDED"));
+            Assert.DoesNotContain("Exception", s.Log);
+        }
+    }
 }
