@@ -671,7 +671,7 @@ public class GameManager : MonoSingleton<GameManager> {
     }
 
     public void PlayEffectGetJewel(){
-        UIJewel.GetComponentInChildren<Text>().text = savedJewel.ToString();
+        UIJewel.GetComponentInChildren<Text>(true).text = savedJewel.ToString();
         
         var seq = DOTween.Sequence();
         seq.Append(UIJewel.transform.DOScale(1.5f, 0.1f));

@@ -100,4 +100,29 @@ public class PlayTests
             Assert.DoesNotContain("Exception", s.Log);
         }
     }
+    [Fact]
+    public void EndlessStartsAtTheRushBpmLoopsAfterTheBonusAndRaisesCrowns()
+    {
+        using (var s = Start(false))
+        {
+            var gm = Gm;
+            s.Run("press GameManager.OnPressButtonStart Endless");
+            Assert.Equal(160, gm.curBPM);
+            s.Run("play 47");
+            Assert.Equal(new[] { 2, 12, 175 }, new[] { gm.tier, gm.savedJewel, (int)gm.curBPM });  // rush + 5 a tier
+            for (int i = 0; gm.isBonusPlaying && i < 40; i++) s.Run("play 1");  // every jewel tile tapped
+            Assert.Contains("TextDesc: Endless Mode!", s.Run("show"));
+            int jewels = gm.savedJewel;
+            Assert.True(jewels > 12 + 10);
+            for (int i = 0; gm.tier < 3 && i < 40; i++) s.Run("play 1");
+            Assert.Equal(65 + 2, gm.clearRow);  // the long tile at the marker of row 14, one loop (51 rows) on
+            Assert.Equal(75, gm.curScore);  // 57 + 18
+            Assert.Equal(jewels + 7, gm.savedJewel);
+            Assert.Equal(180, gm.curBPM);
+            Assert.True(gm.ObjTierCrown[0].activeSelf);
+            Assert.False(gm.ObjTierStar[0].activeSelf);
+            Assert.Contains("scene: Game\njewels: 25\npopups: \n", s.Run("show"));
+            Assert.DoesNotContain("Exception", s.Log);
+        }
+    }
 }
