@@ -94,7 +94,7 @@ public class PlayTests
             Assert.True(counts[counts.Length - 2] < 20 && counts.Last() >= 20);  // 20 jewel tiles while the song's tier is below 2
             var shown = s.Run("wait 6", "show");  // the other jewels missed
             Assert.Contains("scene: Lobby", shown);
-            Assert.Contains("popups: PopupGameResult", shown);
+            Assert.Contains("PopupGameResult(Clone)", shown);
             Assert.DoesNotContain("PopupContinueGame", s.Log);
             Assert.Contains("JEWEL_REWARDED=13", Event(s, "GAME_ENDED"));
             Assert.DoesNotContain("Exception", s.Log);
@@ -123,6 +123,75 @@ public class PlayTests
             Assert.False(gm.ObjTierStar[0].activeSelf);
             Assert.Contains("scene: Game\njewels: 25\npopups: \n", s.Run("show"));
             Assert.DoesNotContain("Exception", s.Log);
+        }
+    }
+    [Fact]
+    public void AFailAfterATierOffersContinuesAtDoublingPricesThenTheResult()
+    {
+        using (var s = Start())
+        {
+            var gm = Gm;
+            s.Run("play 16", "tap wrong", "wait 1.9");
+            Assert.DoesNotContain("PopupContinueGame", s.Run("show"));
+            var shown = s.Run("wait 0.2", "show");
+            Assert.Contains("textPriceOfRevive: x5", shown);
+            Assert.Contains("textRemainTime: 8", shown);
+            s.Run("press UIPopupContinueGame.OnPressButtonReviveForAD", "wait 0.1");
+            Assert.Contains("jewels: 25\npopups: \n", s.Run("show"));  // the ad costs nothing
+            Assert.False(gm.isPlaying);
+            s.Run("click ButtonResume");
+            Assert.True(gm.isPlaying);
+            Assert.Equal(new[] { 18, 19, 0, 130 }, new[] { gm.clearRow, gm.curScore, gm.tier, (int)gm.curBPM });
+            s.Run("play 2", "tap wrong", "wait 2.1");
+            Assert.Contains("textPriceOfRevive: x10", s.Run("show"));
+            s.Run("press UIPopupContinueGame.OnPressButtonReviveForJewel", "wait 0.1");
+            Assert.Contains("jewels: 15\npopups: \n", s.Run("show"));
+            Assert.Contains("COST_IN_JEWELS=10, COST_TYPE=Jewel", Event(s, "GAME_CONTINUED"));
+            s.Run("click ButtonResume", "play 1", "tap wrong", "wait 2.1", "wait 1");
+            Assert.Contains("textPriceOfRevive: x20", s.Run("show"));
+            shown = s.Run("press UIPopupContinueGame.OnPressButtonReviveForJewel", "wait 3", "show");
+            Assert.Contains("jewels: 15\npopups: PopupContinueGame(Clone), PopupJewelShop(Clone)", shown);
+            Assert.Contains("textRemainTime: 7", shown);  // the countdown stopped when the shop opened
+            Assert.Contains("textRemainTime: 8", s.Run("press UIPopupJewelShop.OnEventClose", "wait 0.1", "show"));
+            Assert.Contains("PopupContinueGame", s.Run("wait 7.8", "show"));
+            shown = s.Run("wait 0.2", "show");
+            Assert.Contains("scene: Lobby", shown);
+            Assert.Contains("PopupGameResult(Clone)", shown);
+        }
+    }
+    [Fact]
+    public void AMissedRowBlinksAndWithoutATierFailsStraightToTheResult()
+    {
+        using (var s = Start())
+        {
+            var gm = Gm;
+            var targets = Row(0).tiles.Where(t => t.isTargetTile).ToArray();
+            s.Run("wait 1.15");
+            Assert.True(gm.isPlaying);
+            s.Run("wait 0.1");  // row 0 (1350 up) reaches the bottom at 1140 a second
+            Assert.False(gm.isPlaying);
+            s.Run("wait 0.3");
+            Assert.All(targets, t => Assert.False(t.tileImage.enabled));
+            s.Run("wait 0.2");
+            Assert.All(targets, t => Assert.True(t.tileImage.enabled));
+            Assert.Contains("scene: Game", s.Run("wait 1.3", "show"));
+            Assert.Contains("scene: Lobby", s.Run("wait 0.2", "show"));
+            Assert.Contains("END_STATE=Failed", Event(s, "GAME_ENDED"));
+            Assert.DoesNotContain("PopupContinueGame", s.Log);
+        }
+    }
+
+    [Fact]
+    public void AfterThreeContinuesTheNextFailEndsInTheResult()
+    {
+        using (var s = Start())
+        {
+            s.Run("play 16");
+            for (int i = 0; i < 3; i++)
+                s.Run("tap wrong", "wait 2.1", "press UIPopupContinueGame.OnPressButtonReviveForAD", "wait 0.1", "click ButtonResume");
+            Assert.Equal(3, Gm.retryCount);
+            Assert.Contains("PopupGameResult(Clone)", s.Run("tap wrong", "wait 2.1", "show"));
+            Assert.Contains("COUNT_CONTINUED=3", Event(s, "GAME_ENDED"));
         }
     }
 }
