@@ -194,4 +194,25 @@ public class PlayTests
             Assert.Contains("COUNT_CONTINUED=3", Event(s, "GAME_ENDED"));
         }
     }
+    [Fact]
+    public void PauseFreezesPlayAndTheResumeButtonOnTheRowToClearGoesOn()
+    {
+        using (var s = Start())
+        {
+            var gm = Gm;
+            s.Run("play 5", "click ButtonPause");
+            var y = gm.tileRowContainer.localPosition.y;
+            Assert.False(gm.isPlaying);
+            Assert.True(Row(5).objButtonResume.activeSelf);
+            s.Run("wait 1");
+            Assert.Equal(y, gm.tileRowContainer.localPosition.y);
+            Assert.Equal(6, gm.curScore);
+            s.Run("click ButtonResume", "wait 0.1");
+            Assert.True(gm.isPlaying);
+            Assert.Equal(6, gm.clearRow);  // the row paused on counts as cleared
+            Assert.True(gm.tileRowContainer.localPosition.y < y);
+            s.Run("play 3");
+            Assert.Equal(9, gm.curScore);
+        }
+    }
 }
