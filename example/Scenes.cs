@@ -379,6 +379,9 @@ public static class Scenes
             result.ToggleLikeSong = Add<Toggle>(p.transform, "ToggleLikeSong");
             result.ToggleLikeSong.isOn = false;
             BindToggle(result.ToggleLikeSong, result.OnPressToggleLike);
+            // The play button lies on the back shown for an open song, so it hides with it.
+            result.ObjRecommendSongBackPlay = View("ObjRecommendSongBackPlay", p.transform);
+            result.btnRecommedSongPlay = View("btnRecommedSongPlay", result.ObjRecommendSongBackPlay.transform);
             FillViews(result);
             Bind(result.btnRecommedSongPlay, result.OnPressButtonRecommendSongPlay);
             Bind(result.btnRecommedSongUnlock, result.OnPressButtonRecommendSongUnlockJewel);

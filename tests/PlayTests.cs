@@ -215,4 +215,81 @@ public class PlayTests
             Assert.Equal(9, gm.curScore);
         }
     }
+    [Fact]
+    public void ResultAfterAFailedEndlessGameShowsCreditsAndSavesWhatWasReached()
+    {
+        Session.Prefs = () => { PlayerPrefs.SetString("ListHighestScore", "40,0,0"); PlayerPrefs.SetString("ListTier", "3,-1,-1"); };
+        using (var s = Start(false))
+        {
+            var gm = Gm;
+            s.Run("press GameManager.OnPressButtonStart Endless", "play 47");
+            for (int i = 0; gm.isBonusPlaying && i < 100; i++) s.Run("wait 0.1");  // no jewel tapped
+            var counts = s.Log.Split('\n').Where(l => l.StartsWith("bonusTileCOunt = ")).Select(l => int.Parse(l.Substring(17))).ToArray();
+            Assert.True(counts[counts.Length - 2] < 10 && counts.Last() >= 10);  // 10 jewel tiles once the song has tier 2
+            s.Run("tap wrong", "wait 2.1", "press UIPopupContinueGame.OnPressButtonGotoLobby");
+            var result = Session.Find<UIPopupGameResult>();
+            var shown = s.Run("show");
+            Assert.Contains("textMusicName: 1. Ode to Joy", shown);
+            Assert.Contains("textScore: 0", shown);
+            Assert.Contains("textBestScore: BEST 40", shown);
+            Assert.True(result.iconNewBest.activeSelf);
+            shown = s.Run("wait 1", "show");
+            Assert.Contains("textScore: 57", shown);
+            Assert.Contains("textRewardJewel: +22", shown);  // 3 + 4 + 5, and 10 for a new best at tier 2
+            Assert.Contains("jewels: 47", shown);
+            Assert.True(result.ObjIconsStar.activeSelf);
+            Assert.Equal(3, result.PosStars.Sum(p => p.childCount));
+            Assert.Equal(new[] { 3, 57 }, new[] { PlayerPrefsX.GetIntArray("ListTier")[0], PlayerPrefsX.GetIntArray("ListHighestScore")[0] });
+            Assert.Contains("END_STATE=3 Star, IS_ENDLESS_MODE=YES, IS_HIGH_SCORE=YES, IS_SOUND_ON=YES, JEWEL_REWARDED=22", Event(s, "GAME_ENDED"));
+            Assert.Contains("SCORE=57,", Event(s, "GAME_ENDED"));
+        }
+    }
+
+    [Theory]
+    [InlineData("0,1,1", "0,0,0", 25, 1, "Twinkle, Twinkle, Little Star", "btnRecommedSongUnlockAd", "SONG_NUMBER=2", 25)]
+    [InlineData("0,1,1", "0,0,0", 40, 1, "Minuet in G", "btnRecommedSongUnlock", "SONG_NUMBER=3", 10)]
+    [InlineData("0,0,1", "0,0,0", 25, 1, "Twinkle, Twinkle, Little Star", "btnRecommedSongPlay", "SONG_NUMBER=2", 25)]
+    [InlineData("0,0,1", "0,1,0", 25, 5, "Minuet in G", "btnRecommedSongUnlock", "PopupJewelShop", 25)]  // no group: any song
+    public void RecommendedSongFollowsItsGroupsAndItsButtonsWork(string locks, string plays, int jewels, int seed, string title, string button, string outcome, int left)
+    {
+        Session.Prefs = () => { PlayerPrefs.SetString("ListLock", locks); PlayerPrefs.SetString("ListPlayCount", plays); PlayerPrefs.SetInt("JewelCount", jewels); };
+        using (var s = new Session("Lobby", "--seed", seed.ToString()))
+        {
+            s.Run("wait 0.1", "press ItemListMusic[0].OnPressPlay", "wait 0.1", "click ButtonStart", "tap wrong", "wait 2.1");
+            Assert.Contains("textRecommendSongTitle: " + title, s.Run("show"));
+            Assert.Equal(button == "btnRecommedSongPlay", Session.Find<UIPopupGameResult>().btnRecommedSongPlay.activeInHierarchy);
+            var shown = s.Run("click " + button, "wait 1", "show");
+            Assert.Contains("jewels: " + left, shown);
+            if (outcome.StartsWith("SONG"))
+            {
+                Assert.Contains("scene: Game", shown);
+                Assert.Contains(outcome + ", SONG_TITLE=" + title, Event(s, "GAME_STARTED"));
+                Assert.False(PlayerPrefsX.GetBoolArray("ListLock")[outcome.Last() - '1']);
+            }
+            else Assert.Contains(outcome, shown);
+        }
+    }
+
+    [Fact]
+    public void RetryPlaysAgainLikeSavesAtOnceAndTheThirdGameRatesAndShowsAnAd()
+    {
+        using (var s = Start())
+        {
+            s.Run("tap wrong", "wait 2.1", "click ToggleLikeSong");
+            Assert.True(PlayerPrefsX.GetBoolArray("ListLike")[0]);
+            for (int game = 2; game <= 3; game++)
+            {
+                s.Run("click OnPressButtonRetry", "wait 1");
+                Assert.Contains("SESSION_COUNT_PLAY=" + game + ", SONG_LIKE=YES, SONG_NUMBER=1", Event(s, "GAME_STARTED"));
+                Assert.DoesNotContain("RateMyApp", s.Log);
+                s.Run("click ButtonStart", "tap wrong", "wait 2.1");
+            }
+            Assert.Contains("RateMyApp.ShowDialog", s.Log);
+            Assert.DoesNotContain("showInterstitial", s.Log);
+            var shown = s.Run("click OnPressButtonGoToLobby", "wait 0.1", "show");
+            Assert.Contains("IronSource.showInterstitial", s.Log);
+            Assert.DoesNotContain("PopupGameResult", shown);
+            Assert.Null(Session.Find<SongParser>().curMusic);
+        }
+    }
 }
