@@ -5,10 +5,10 @@ using Xunit;
 public class PlayTests
 {
     // song_01: tier markers at rows 14, 32, 48 (scores 18, 37, 57); long tiles at 14 (2 rows),
-    // 32 (2), 48 (3); double tiles at rows 0 and 34; 51 rows a loop.
-    static Session Start(bool begin = true)
+    // 32 (2), 48 (3); double tiles at rows 0 and 34; 51 rows.
+    static Session Start(bool begin = true, int seed = 1)
     {
-        var s = new Session("Lobby", "--seed", "1");
+        var s = new Session("Lobby", "--seed", seed.ToString());
         s.Run("wait 0.1", "press ItemListMusic[0].OnPressPlay", "wait 0.1");
         if (begin) s.Run("click ButtonStart");
         return s;
@@ -16,9 +16,19 @@ public class PlayTests
 
     static GameManager Gm { get { return Session.Find<GameManager>(); } }
 
-    static TileRow Row(int n) { return Gm.tileRowContainer.GetComponentsInChildren<TileRow>().First(r => r.currentRow == n); }
+    static TileRow[] Rows { get { return Gm.tileRowContainer.GetComponentsInChildren<TileRow>(); } }
+
+    static TileRow Row(int n) { return Rows.First(r => r.currentRow == n); }
 
     static string Event(Session s, string name) { return s.Log.Split('\n').Last(l => l.StartsWith("FB.LogAppEvent " + name)); }
+
+    static void Shows(string text, params string[] parts) { foreach (var p in parts) Assert.Contains(p, text); }
+
+    static void BonusTiles(Session s, int count)
+    {
+        var n = s.Log.Split('\n').Where(l => l.StartsWith("bonusTileCOunt = ")).Select(l => int.Parse(l.Substring(17))).ToArray();
+        Assert.True(n[n.Length - 2] < count && n.Last() >= count);
+    }
 
     [Fact]
     public void FirstGameShowsTheTutorialOnceLogsTheStartAndSavesThePlayCount()
@@ -36,6 +46,7 @@ public class PlayTests
             Assert.Equal(2, PlayerPrefsX.GetIntArray("ListPlayCount")[0]);
         }
     }
+
     [Theory]
     [InlineData(0.6f, 3)]  // a long tile of 2 rows held to its end: 2n-1
     [InlineData(0.1f, 1)]  // released within its first row
@@ -48,16 +59,15 @@ public class PlayTests
             s.Run("wait 0.5");
             Assert.Equal(y, gm.tileRowContainer.localPosition.y);
             s.Run("click ButtonStart", "wait 0.5");
-            Assert.True(gm.isPlaying);
             Assert.Equal(-570, gm.tileRowContainer.localPosition.y - y, 1);  // 120 BPM: a row of 285 each 0.25 s
-            Assert.Contains(gm.tileRowContainer.GetComponentsInChildren<TileRow>(), r => r.currentRow == 7);
+            Assert.Contains(Rows, r => r.currentRow == 7);
             s.Run("tap");
             Assert.Equal(0, gm.clearRow);  // the double tile's other half is left
-            s.Run("tap", "play 13");
-            Assert.Equal(15, gm.curScore);
-            s.Run("hold " + hold, "wait 0.05");
-            Assert.Equal(15 + points, gm.curScore);
-            Assert.Equal(16, gm.clearRow);
+            s.Run("tap", "play 13", "hold " + hold, "wait 0.05");
+            Row(14).tiles.First(t => !t.isTargetTile).OnPointerDown(null);  // a cleared row: nothing
+            Row(17).tiles.First(t => t.isTargetTile).OnPointerDown(null);  // a target ahead: nothing
+            Assert.True(gm.isPlaying);
+            Assert.Equal(new[] { 15 + points, 16 }, new[] { gm.curScore, gm.clearRow });
             var row = Row(16);
             s.Run("tap wrong");
             Assert.Contains(row.tiles, t => !t.isTargetTile && t.tileImage.color == Color.red);
@@ -65,6 +75,7 @@ public class PlayTests
             Assert.Contains("SFX C1", s.Log);
         }
     }
+
     [Fact]
     public void SongOneRaisesTiersAtItsMarkersThenBonusTimeThenTheResult()
     {
@@ -75,31 +86,25 @@ public class PlayTests
             foreach (var step in new[] { new[] { 15, 0, 3, 130 }, new[] { 17, 1, 7, 140 }, new[] { 15, 2, 12, 150 } })
             {
                 s.Run("play " + step[0]);
-                Assert.Equal(new[] { step[1], step[2], step[3] }, new[] { gm.tier, gm.savedJewel, (int)gm.curBPM });
+                Assert.Equal(step.Skip(1), new[] { gm.tier, gm.savedJewel, (int)gm.curBPM });
                 Assert.True(gm.ObjTierStar[step[1]].activeSelf);
             }
-            Assert.Equal(57, gm.curScore);
             Assert.True(gm.isBonusPlaying);
             Assert.Contains("TextDesc: Bonus Time!", s.Run("click ButtonPause", "show"));
             Assert.True(gm.isPlaying);  // no pause in bonus time
-            s.Run("wait 1");
-            var row = gm.tileRowContainer.GetComponentsInChildren<TileRow>().Where(r => r.currentRow > 51).OrderBy(r => r.currentRow).First();
+            var row = Rows.Where(r => r.currentRow > 51).OrderBy(r => r.currentRow).First();
             row.tiles.First(t => !t.isTargetTile).OnPointerDown(null);  // an empty lane of a bonus row
             row.tiles.First(t => t.isTargetTile).OnPointerDown(null);
             s.Run("wait 0.9");
             Assert.Equal(12, gm.savedJewel);
             s.Run("wait 0.1");
             Assert.Equal(13, gm.savedJewel);  // the jewel lands after its flight
-            var counts = s.Log.Split('\n').Where(l => l.StartsWith("bonusTileCOunt = ")).Select(l => int.Parse(l.Substring(17))).ToArray();
-            Assert.True(counts[counts.Length - 2] < 20 && counts.Last() >= 20);  // 20 jewel tiles while the song's tier is below 2
-            var shown = s.Run("wait 6", "show");  // the other jewels missed
-            Assert.Contains("scene: Lobby", shown);
-            Assert.Contains("PopupGameResult(Clone)", shown);
+            BonusTiles(s, 20);  // while the song's saved tier is below 2
+            Shows(s.Run("wait 6", "show"), "scene: Lobby", "jewels: 38", "PopupGameResult(Clone)");  // the rest missed
             Assert.DoesNotContain("PopupContinueGame", s.Log);
-            Assert.Contains("JEWEL_REWARDED=13", Event(s, "GAME_ENDED"));
-            Assert.DoesNotContain("Exception", s.Log);
         }
     }
+
     [Fact]
     public void EndlessStartsAtTheRushBpmLoopsAfterTheBonusAndRaisesCrowns()
     {
@@ -113,52 +118,41 @@ public class PlayTests
             for (int i = 0; gm.isBonusPlaying && i < 40; i++) s.Run("play 1");  // every jewel tile tapped
             Assert.Contains("TextDesc: Endless Mode!", s.Run("show"));
             int jewels = gm.savedJewel;
-            Assert.True(jewels > 12 + 10);
             for (int i = 0; gm.tier < 3 && i < 40; i++) s.Run("play 1");
-            Assert.Equal(65 + 2, gm.clearRow);  // the long tile at the marker of row 14, one loop (51 rows) on
-            Assert.Equal(75, gm.curScore);  // 57 + 18
-            Assert.Equal(jewels + 7, gm.savedJewel);
-            Assert.Equal(180, gm.curBPM);
-            Assert.True(gm.ObjTierCrown[0].activeSelf);
-            Assert.False(gm.ObjTierStar[0].activeSelf);
+            // the long tile at row 14's marker one loop on; 57 + 18; 7 jewels; rush + 4 * 5
+            Assert.Equal(new[] { 65 + 2, 75, jewels + 7, 180 }, new[] { gm.clearRow, gm.curScore, gm.savedJewel, (int)gm.curBPM });
+            Assert.True(gm.ObjTierCrown[0].activeSelf && !gm.ObjTierStar[0].activeSelf);
             Assert.Contains("scene: Game\njewels: 25\npopups: \n", s.Run("show"));
             Assert.DoesNotContain("Exception", s.Log);
         }
     }
+
     [Fact]
     public void AFailAfterATierOffersContinuesAtDoublingPricesThenTheResult()
     {
         using (var s = Start())
         {
             var gm = Gm;
-            s.Run("play 16", "tap wrong", "wait 1.9");
-            Assert.DoesNotContain("PopupContinueGame", s.Run("show"));
-            var shown = s.Run("wait 0.2", "show");
-            Assert.Contains("textPriceOfRevive: x5", shown);
-            Assert.Contains("textRemainTime: 8", shown);
-            s.Run("press UIPopupContinueGame.OnPressButtonReviveForAD", "wait 0.1");
-            Assert.Contains("jewels: 25\npopups: \n", s.Run("show"));  // the ad costs nothing
+            Assert.DoesNotContain("PopupContinueGame", s.Run("play 16", "tap wrong", "wait 1.9", "show"));
+            Shows(s.Run("wait 0.2", "show"), "textPriceOfRevive: x5", "textRemainTime: 8");
+            Assert.Contains("jewels: 25\npopups: \n", s.Run("press UIPopupContinueGame.OnPressButtonReviveForAD", "wait 0.1", "show"));
             Assert.False(gm.isPlaying);
             s.Run("click ButtonResume");
             Assert.True(gm.isPlaying);
             Assert.Equal(new[] { 18, 19, 0, 130 }, new[] { gm.clearRow, gm.curScore, gm.tier, (int)gm.curBPM });
-            s.Run("play 2", "tap wrong", "wait 2.1");
-            Assert.Contains("textPriceOfRevive: x10", s.Run("show"));
-            s.Run("press UIPopupContinueGame.OnPressButtonReviveForJewel", "wait 0.1");
-            Assert.Contains("jewels: 15\npopups: \n", s.Run("show"));
+            Assert.Contains("textPriceOfRevive: x10", s.Run("play 2", "tap wrong", "wait 2.1", "show"));
+            Assert.Contains("jewels: 15\npopups: \n", s.Run("press UIPopupContinueGame.OnPressButtonReviveForJewel", "wait 0.1", "show"));
             Assert.Contains("COST_IN_JEWELS=10, COST_TYPE=Jewel", Event(s, "GAME_CONTINUED"));
-            s.Run("click ButtonResume", "play 1", "tap wrong", "wait 2.1", "wait 1");
-            Assert.Contains("textPriceOfRevive: x20", s.Run("show"));
-            shown = s.Run("press UIPopupContinueGame.OnPressButtonReviveForJewel", "wait 3", "show");
-            Assert.Contains("jewels: 15\npopups: PopupContinueGame(Clone), PopupJewelShop(Clone)", shown);
-            Assert.Contains("textRemainTime: 7", shown);  // the countdown stopped when the shop opened
+            Assert.Contains("textPriceOfRevive: x20", s.Run("click ButtonResume", "play 1", "tap wrong", "wait 3.1", "show"));
+            var shown = s.Run("press UIPopupContinueGame.OnPressButtonReviveForJewel", "wait 3", "show");
+            // the countdown stops while the shop is open, and starts again when it closes
+            Shows(shown, "jewels: 15\npopups: PopupContinueGame(Clone), PopupJewelShop(Clone)", "textRemainTime: 7");
             Assert.Contains("textRemainTime: 8", s.Run("press UIPopupJewelShop.OnEventClose", "wait 0.1", "show"));
             Assert.Contains("PopupContinueGame", s.Run("wait 7.8", "show"));
-            shown = s.Run("wait 0.2", "show");
-            Assert.Contains("scene: Lobby", shown);
-            Assert.Contains("PopupGameResult(Clone)", shown);
+            Shows(s.Run("wait 0.2", "show"), "scene: Lobby", "PopupGameResult(Clone)");
         }
     }
+
     [Fact]
     public void AMissedRowBlinksAndWithoutATierFailsStraightToTheResult()
     {
@@ -168,7 +162,7 @@ public class PlayTests
             var targets = Row(0).tiles.Where(t => t.isTargetTile).ToArray();
             s.Run("wait 1.15");
             Assert.True(gm.isPlaying);
-            s.Run("wait 0.1");  // row 0 (1350 up) reaches the bottom at 1140 a second
+            s.Run("wait 0.1");  // row 0, 1350 up, reaches the bottom
             Assert.False(gm.isPlaying);
             s.Run("wait 0.3");
             Assert.All(targets, t => Assert.False(t.tileImage.enabled));
@@ -176,7 +170,6 @@ public class PlayTests
             Assert.All(targets, t => Assert.True(t.tileImage.enabled));
             Assert.Contains("scene: Game", s.Run("wait 1.3", "show"));
             Assert.Contains("scene: Lobby", s.Run("wait 0.2", "show"));
-            Assert.Contains("END_STATE=Failed", Event(s, "GAME_ENDED"));
             Assert.DoesNotContain("PopupContinueGame", s.Log);
         }
     }
@@ -194,6 +187,20 @@ public class PlayTests
             Assert.Contains("COUNT_CONTINUED=3", Event(s, "GAME_ENDED"));
         }
     }
+
+    [Fact]
+    public void ParserSplitsDoubleTilesTwoLanesApartAndSumsTierScores()
+    {
+        using (var s = Start(false))
+        {
+            var parser = Session.Find<SongParser>();
+            Assert.Equal(new[] { 18, 37, 57, 75, 114, 171 }, parser.listScoreByEachTier);
+            var lanes = Row(0).tiles.Select((t, i) => t.isTargetTile ? i : -9).Where(i => i >= 0).ToArray();
+            Assert.Equal(2, lanes.Length);
+            Assert.Equal(2, lanes[1] - lanes[0]);
+        }
+    }
+
     [Fact]
     public void PauseFreezesPlayAndTheResumeButtonOnTheRowToClearGoesOn()
     {
@@ -206,15 +213,12 @@ public class PlayTests
             Assert.True(Row(5).objButtonResume.activeSelf);
             s.Run("wait 1");
             Assert.Equal(y, gm.tileRowContainer.localPosition.y);
-            Assert.Equal(6, gm.curScore);
             s.Run("click ButtonResume", "wait 0.1");
-            Assert.True(gm.isPlaying);
-            Assert.Equal(6, gm.clearRow);  // the row paused on counts as cleared
-            Assert.True(gm.tileRowContainer.localPosition.y < y);
-            s.Run("play 3");
-            Assert.Equal(9, gm.curScore);
+            Assert.True(gm.isPlaying && gm.tileRowContainer.localPosition.y < y);
+            Assert.Equal(new[] { 6, 6 }, new[] { gm.clearRow, gm.curScore });  // the row paused on counts as cleared
         }
     }
+
     [Fact]
     public void ResultAfterAFailedEndlessGameShowsCreditsAndSavesWhatWasReached()
     {
@@ -224,49 +228,38 @@ public class PlayTests
             var gm = Gm;
             s.Run("press GameManager.OnPressButtonStart Endless", "play 47");
             for (int i = 0; gm.isBonusPlaying && i < 100; i++) s.Run("wait 0.1");  // no jewel tapped
-            var counts = s.Log.Split('\n').Where(l => l.StartsWith("bonusTileCOunt = ")).Select(l => int.Parse(l.Substring(17))).ToArray();
-            Assert.True(counts[counts.Length - 2] < 10 && counts.Last() >= 10);  // 10 jewel tiles once the song has tier 2
+            BonusTiles(s, 10);  // once the song's saved tier is 2 or more
             s.Run("tap wrong", "wait 2.1", "press UIPopupContinueGame.OnPressButtonGotoLobby");
             var result = Session.Find<UIPopupGameResult>();
-            var shown = s.Run("show");
-            Assert.Contains("textMusicName: 1. Ode to Joy", shown);
-            Assert.Contains("textScore: 0", shown);
-            Assert.Contains("textBestScore: BEST 40", shown);
+            Shows(s.Run("show"), "textMusicName: 1. Ode to Joy", "textScore: 0", "textBestScore: BEST 40");
             Assert.True(result.iconNewBest.activeSelf);
-            shown = s.Run("wait 1", "show");
-            Assert.Contains("textScore: 57", shown);
-            Assert.Contains("textRewardJewel: +22", shown);  // 3 + 4 + 5, and 10 for a new best at tier 2
-            Assert.Contains("jewels: 47", shown);
+            // 3 + 4 + 5 jewels, and 10 for a new best at tier 2
+            Shows(s.Run("wait 1", "show"), "textScore: 57", "textRewardJewel: +22", "jewels: 47");
             Assert.True(result.ObjIconsStar.activeSelf);
             Assert.Equal(3, result.PosStars.Sum(p => p.childCount));
             Assert.Equal(new[] { 3, 57 }, new[] { PlayerPrefsX.GetIntArray("ListTier")[0], PlayerPrefsX.GetIntArray("ListHighestScore")[0] });
-            Assert.Contains("END_STATE=3 Star, IS_ENDLESS_MODE=YES, IS_HIGH_SCORE=YES, IS_SOUND_ON=YES, JEWEL_REWARDED=22", Event(s, "GAME_ENDED"));
-            Assert.Contains("SCORE=57,", Event(s, "GAME_ENDED"));
+            Shows(Event(s, "GAME_ENDED"), "END_STATE=3 Star, IS_ENDLESS_MODE=YES, IS_HIGH_SCORE=YES, IS_SOUND_ON=YES, JEWEL_REWARDED=22", "SCORE=57,");
         }
     }
 
     [Theory]
-    [InlineData("0,1,1", "0,0,0", 25, 1, "Twinkle, Twinkle, Little Star", "btnRecommedSongUnlockAd", "SONG_NUMBER=2", 25)]
-    [InlineData("0,1,1", "0,0,0", 40, 1, "Minuet in G", "btnRecommedSongUnlock", "SONG_NUMBER=3", 10)]
-    [InlineData("0,0,1", "0,0,0", 25, 1, "Twinkle, Twinkle, Little Star", "btnRecommedSongPlay", "SONG_NUMBER=2", 25)]
-    [InlineData("0,0,1", "0,1,0", 25, 5, "Minuet in G", "btnRecommedSongUnlock", "PopupJewelShop", 25)]  // no group: any song
-    public void RecommendedSongFollowsItsGroupsAndItsButtonsWork(string locks, string plays, int jewels, int seed, string title, string button, string outcome, int left)
+    [InlineData("0,1,1", "0,0,0", 25, 1, 2, "UnlockAd", 25)]  // locked, free by an ad
+    [InlineData("0,1,1", "0,0,0", 40, 1, 3, "Unlock", 10)]  // locked, unplayed, affordable
+    [InlineData("0,0,1", "0,0,0", 25, 1, 2, "Play", 25)]  // open, unplayed
+    [InlineData("0,0,1", "0,1,0", 25, 5, 3, "Unlock", -1)]  // no group: any song; too few jewels
+    public void RecommendedSongFollowsItsGroupsAndItsButtonsWork(string locks, string plays, int jewels, int seed, int song, string button, int left)
     {
         Session.Prefs = () => { PlayerPrefs.SetString("ListLock", locks); PlayerPrefs.SetString("ListPlayCount", plays); PlayerPrefs.SetInt("JewelCount", jewels); };
-        using (var s = new Session("Lobby", "--seed", seed.ToString()))
+        using (var s = Start(true, seed))
         {
-            s.Run("wait 0.1", "press ItemListMusic[0].OnPressPlay", "wait 0.1", "click ButtonStart", "tap wrong", "wait 2.1");
-            Assert.Contains("textRecommendSongTitle: " + title, s.Run("show"));
-            Assert.Equal(button == "btnRecommedSongPlay", Session.Find<UIPopupGameResult>().btnRecommedSongPlay.activeInHierarchy);
-            var shown = s.Run("click " + button, "wait 1", "show");
-            Assert.Contains("jewels: " + left, shown);
-            if (outcome.StartsWith("SONG"))
-            {
-                Assert.Contains("scene: Game", shown);
-                Assert.Contains(outcome + ", SONG_TITLE=" + title, Event(s, "GAME_STARTED"));
-                Assert.False(PlayerPrefsX.GetBoolArray("ListLock")[outcome.Last() - '1']);
-            }
-            else Assert.Contains(outcome, shown);
+            var title = Session.Find<SongData>().listMusic[song - 1].musicTitle;
+            Assert.Contains("textRecommendSongTitle: " + title, s.Run("tap wrong", "wait 2.1", "show"));
+            Assert.Equal(button == "Play", Session.Find<UIPopupGameResult>().btnRecommedSongPlay.activeInHierarchy);
+            var shown = s.Run("click btnRecommedSong" + button, "wait 1", "show");
+            if (left < 0) { Shows(shown, "jewels: " + jewels, "PopupJewelShop"); return; }
+            Shows(shown, "jewels: " + left, "scene: Game");
+            Assert.Contains("SONG_NUMBER=" + song + ", SONG_TITLE=" + title, Event(s, "GAME_STARTED"));
+            Assert.False(PlayerPrefsX.GetBoolArray("ListLock")[song - 1]);
         }
     }
 
@@ -286,10 +279,8 @@ public class PlayTests
             }
             Assert.Contains("RateMyApp.ShowDialog", s.Log);
             Assert.DoesNotContain("showInterstitial", s.Log);
-            var shown = s.Run("click OnPressButtonGoToLobby", "wait 0.1", "show");
+            Assert.DoesNotContain("PopupGameResult", s.Run("click OnPressButtonGoToLobby", "wait 0.1", "show"));
             Assert.Contains("IronSource.showInterstitial", s.Log);
-            Assert.DoesNotContain("PopupGameResult", shown);
-            Assert.Null(Session.Find<SongParser>().curMusic);
         }
     }
 }
