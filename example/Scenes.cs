@@ -166,6 +166,7 @@ public static class Scenes
             popups.listPopupPrefab = Enum.GetNames(typeof(PopupType)).Select(n => Prefab(n).GetComponent<Popup>()).ToList();
             var ui = Add<UIManager>(canvas.transform, "UIManager", Width, Height);
             ui.objLoading = View("Loading", ui.transform, Width, Height, typeof(Image));
+            ui.objLoading.GetComponent<Image>().sprite = Art("loading");
             ui.objLoading.SetActive(false);
             var simple = Add<SimplePopup.SimplePopupManager>(canvas.transform, "SimplePopupManager", Width, Height);
             simple.popup = View("SimplePopup", simple.transform, 800, 500, typeof(Image));

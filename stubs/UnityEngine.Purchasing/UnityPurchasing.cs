@@ -124,9 +124,17 @@ namespace UnityEngine.Purchasing
                 };
             }
 
+            // The store answers on a later frame, as the billing dialog does.
             public void InitiatePurchase(Product product)
             {
                 Debug.Log("UnityPurchasing.InitiatePurchase " + product.definition.id);
+                Action<float> answer = null;
+                answer = dt => { Engine.Tweens -= answer; Answer(product); };
+                Engine.Tweens += answer;
+            }
+
+            void Answer(Product product)
+            {
                 if (!StandardPurchasingModule.approveNext)
                 {
                     listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);

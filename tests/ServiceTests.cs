@@ -1,0 +1,91 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class ServiceTests
+{
+    static Session Shop(Session s)
+    {
+        s.Run("wait 4", "click OnEventClose", "click OnPressButtonJewelShop", "wait 0.1");
+        return s;
+    }
+
+    [Fact]
+    public void JewelShopShowsStorePricesDeclinesAPurchaseAndGivesAdJewels()
+    {
+        using (var s = Shop(new Session()))
+        {
+            var shop = s.Run("show");
+            Assert.Contains("ItemJewel1Price: $ 1.99", shop);
+            Assert.Contains("ItemJewel3Price: $ 5.99", shop);
+            Assert.Contains("textCurJewel: 25", shop);
+            Assert.Contains("Loading=loading", s.Run("click ItemJewel2", "show"));
+            var declined = s.Run("wait 0.1", "show");
+            Assert.Contains("PaymentDeclined", declined);
+            Assert.DoesNotContain("Loading=", declined);
+            Assert.Contains("jewels: 25", declined);
+            Assert.Contains("jewels: 25", s.Run("click ItemJewelAd", "wait 0.9", "show"));
+            var earned = s.Run("wait 0.2", "show");
+            Assert.Contains("FB.LogAppEvent JEWEL_EARNED value=5 ", earned);
+            Assert.Contains("EARNED_BY=Reward AD", earned);
+            Assert.Contains("textCurJewel: 30", earned);
+            Assert.Contains("AD_COMPLETED_STEP_REACHED=3. Completed", s.Run("wait 1", "click OnEventClose"));
+        }
+    }
+
+    [Fact]
+    public void ShopClosedAfterAnOfflineAdPressReportsTheFirstStep()
+    {
+        using (var s = Shop(new Session()))
+        {
+            s.Run("net off", "click ItemJewelAd", "wait 0.1", "click OnEventClose", "wait 0.1");
+            Assert.Contains("AD_REWARD_CONVERSION_RATE value=0 {AD_COMPLETED_STEP_REACHED=1. Popup Opened", s.Run("click OnEventClose"));
+        }
+    }
+
+    [Theory]
+    [InlineData("ItemJewel1")]
+    [InlineData("ItemJewelAd")]
+    public void OfflineShopButtonsOpenTheOfflinePopup(string button)
+    {
+        using (var s = Shop(new Session()))
+        {
+            var shown = s.Run("net off", "click " + button, "wait 0.1", "show");
+            Assert.Contains("popups: PopupJewelShop(Clone), PopupNetworkOffline(Clone)", shown);
+            Assert.DoesNotContain("InitiatePurchase", shown);
+            Assert.DoesNotContain("showRewardedVideo", shown);
+            Assert.DoesNotContain("Loading=", shown);
+        }
+    }
+
+    [Theory]
+    [InlineData("No", "clicked on no")]
+    [InlineData("Yes", "RestorePurchases FAIL. Not supported on this platform. Current = Android")]
+    public void RestorePurchasesAsksYesOrNo(string answer, string logged)
+    {
+        using (var s = Shop(new Session()))
+        {
+            var asked = s.Run("click OnPressRestorePurchase", "show");
+            Assert.Contains("SimplePopupMessage: Restore your previous purchases?", asked);
+            Assert.Contains("SimplePopupButtons/Yes/Text: Yes", asked);
+            var answered = s.Run("click " + answer, "wait 0.1", "show");
+            Assert.Contains(logged, answered);
+            Assert.DoesNotContain("SimplePopupMessage", answered);
+        }
+    }
+
+    [Theory]
+    [InlineData("$1.99", "$ 1.99")]
+    [InlineData("₩1200", "₩ 1200")]
+    [InlineData("1,99 €", "1,99 €")]
+    [InlineData("US$1", "US$1")]
+    [InlineData("$", "$")]
+    [InlineData("", "")]
+    public void PriceGetsASpaceAfterALeadingSymbol(string store, string shown)
+    {
+        using (new Session())
+            Assert.Equal(shown, Session.Find<IAPManager>().GetPrettyLocalizedPriceString(store));
+    }
+}
