@@ -36,6 +36,28 @@ public class ServiceTests
     }
 
     [Fact]
+    public void ApprovedPurchaseCreditsJewelsAndLogsThePaymentFirstTimeOnce()
+    {
+        using (var s = Shop(new Session()))
+        {
+            StandardPurchasingModule.ApproveNextPurchaseForTest();
+            var bought = s.Run("click ItemJewel2", "wait 1", "show");
+            Assert.Contains("jewels: 25", bought);
+            Assert.Contains("IS_FIRST_TIME_PURCHASE=YES", bought);
+            Assert.Contains("Appboy.LogPurchase jewel_02 USD", bought);
+            Assert.Contains("WWW POST https://gamelog.example/api/payment", bought);
+            var credited = s.Run("wait 0.1", "show");
+            Assert.Contains("textCurJewel: 125", credited);
+            StandardPurchasingModule.ApproveNextPurchaseForTest();
+            var again = s.Run("wait 1", "click ItemJewel1", "wait 1.1", "show");
+            Assert.Contains("IS_FIRST_TIME_PURCHASE=NO", again);
+            Assert.Contains("textCurJewel: 175", again);
+            Assert.True(PlayerPrefsX.GetBool("DidPlayerEverPay"));
+            Assert.Contains("PaymentDeclined", s.Run("wait 1", "click ItemJewel1", "wait 0.1"));
+        }
+    }
+
+    [Fact]
     public void ShopClosedAfterAnOfflineAdPressReportsTheFirstStep()
     {
         using (var s = Shop(new Session()))
