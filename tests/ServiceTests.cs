@@ -58,6 +58,48 @@ public class ServiceTests
     }
 
     [Fact]
+    public void FreeJewelAndRewardAdPopupsGiveJewelsAndCountDown()
+    {
+        using (var s = new Session())
+        {
+            s.Run("wait 4", "press UIPopupGDPR.OnEventClose");
+            Session.Find<PopupManager>().Open(PopupType.PopupJewelShopFree);
+            Assert.Contains("textCurJewel: 25", s.Run("wait 0.1", "click ItemJewelAd", "wait 0.9", "show"));
+            var earned = s.Run("wait 0.2", "show");
+            Assert.Contains("textCurJewel: 30", earned);
+            Assert.Contains("EARNED_BY=Reward AD", earned);
+            Assert.Contains("STEP_REACHED=3. Completed", s.Run("wait 1", "click OnEventClose"));
+            Session.Find<PopupManager>().Open(PopupType.PopupRewardAd);
+            var counting = s.Run("wait 1.5", "show", "click btnClose");
+            Assert.Contains("textRemainTime: 2", counting);
+            Assert.Contains("command failed", counting);
+            Assert.Contains("textRemainTime: 1", s.Run("wait 1.4", "show"));
+            s.Run("wait 0.2", "click btnClose", "wait 0.1");
+            Assert.Null(Session.Find<UIPopupRewardAd>());
+        }
+    }
+
+    [Theory]
+    [InlineData("", "UIPopupGDPR")]
+    [InlineData("click OnPressButtonCredits", "UIPopupCredits")]
+    [InlineData("net off|click OnPressButtonJewelShop", "UIPopupNetworkOffline")]
+    [InlineData("{\"FirstPlay\":0}", "UIPopupSomethingNew")]
+    public void PopupsCloseWithTheirClickSound(string open, string popup)
+    {
+        var prefs = Path.GetTempFileName();
+        if (open.StartsWith("{")) File.WriteAllText(prefs, open); else File.Delete(prefs);
+        using (var s = new Session("--prefs", prefs))
+        {
+            s.Run("wait 4");
+            if (!open.StartsWith("{")) s.Run(open.Split('|'));
+            var closed = s.Run("wait 0.1", "press " + popup + ".OnEventClose", "wait 0.1", "show");
+            Assert.Contains("SFX mcpt_common_click", closed);
+            Assert.DoesNotContain(popup.Replace("UIPopup", "Popup").Replace("Credits", "Credit") + "(Clone)", closed);
+        }
+        File.Delete(prefs);
+    }
+
+    [Fact]
     public void ShopClosedAfterAnOfflineAdPressReportsTheFirstStep()
     {
         using (var s = Shop(new Session()))
