@@ -140,6 +140,117 @@ public class ServiceTests
         }
     }
 
+    [Fact]
+    public void AppEventsReachFacebookAndAppboyAndRewardAdsAreCounted()
+    {
+        using (var s = Shop(new Session()))
+        {
+            s.Run("click ItemJewelAd", "wait 2.1", "click OnEventClose", "wait 0.1");
+            var fb = s.Log.Split('\n').Where(l => l.StartsWith("FB.LogAppEvent ")).ToArray();
+            var appboy = s.Log.Split('\n').Where(l => l.StartsWith("Appboy.LogCustomEvent ")).ToArray();
+            Assert.Equal(new[] { "01", "02", "AD_REWARD_WATCHING_COMPLETED", "JEWEL_EARNED", "AD_REWARD_CONVERSION_RATE" },
+                fb.Select(l => l.Contains("STEP=") ? l.Substring(l.IndexOf("STEP=") + 5, 2) : l.Split(' ')[1]));
+            for (int i = 0; i < fb.Length; i++)
+            {
+                Assert.Equal(fb[i].Substring(fb[i].IndexOf('{')), appboy[i].Substring(appboy[i].IndexOf('{')));
+                Assert.Contains("VERSION_MOBILE_CLIENT=1.3.0}", fb[i]);
+            }
+            Assert.Contains("DID_PLAYER_EVER_WATCH_REWARD_AD=YES", fb[3]);
+            Assert.Equal(1, PlayerPrefs.GetInt("PlayerTotalRewardAdCount"));
+            StandardPurchasingModule.ApproveNextPurchaseForTest();
+            s.Run("click OnPressButtonJewelShop", "wait 0.1", "click ItemJewelAd", "click ItemJewel1", "wait 0.1");
+            Assert.Contains("PLAYER_TOTAL_REWARD_AD_COUNT=2,", s.Log.Split('\n').Last(l => l.StartsWith("FB.LogAppEvent PURCHASES")));
+        }
+    }
+
+    [Fact]
+    public void CommonParametersAreTheValuesAtCallTime()
+    {
+        var prefs = Path.GetTempFileName();
+        int twoDaysAgo = Soltario.Utils.ConvertToTimestamp(System.DateTime.UtcNow.AddDays(-2.5));
+        File.WriteAllText(prefs, "{\"FirstPlay\":0,\"WDate\":" + twoDaysAgo + ",\"SoundEffect\":0,\"TileIndex\":3,\"PlayCount\":7,"
+            + "\"ListPlayCount\":\"1,5,2\",\"UnlockedSongsCount\":2,\"DidPlayerEverPay\":1,\"PlayerTotalRewardAdCount\":4,\"GDPRNotice\":1}");
+        using (var s = new Session("--prefs", prefs))
+        {
+            s.Run("wait 4");
+            var all = (AppEventCommonParam.ParamType[])System.Enum.GetValues(typeof(AppEventCommonParam.ParamType));
+            var param = new System.Collections.Generic.Dictionary<string, object>();
+            AppEventCommonParameters.SetCommonParamList(param, all);
+            Assert.Equal(19, param.Count);
+            Assert.Equal(2, param["PLAYER_DAYS_SINCE_INSTALL"]);
+            Assert.Equal("NO", param["IS_SOUND_ON"]);
+            Assert.Equal(3, param["TILE"]);
+            Assert.Equal(7, param["PLAYER_TOTAL_PLAY_COUNT"]);
+            Assert.Equal("Twinkle, Twinkle, Little Star", param["FAVORITE_SONG_TITLE"]);
+            Assert.Equal(2, param["COUNT_UNLOCKED_SONGS"]);
+            Assert.Equal("YES", param["DID_PLAYER_EVER_PAY"]);
+            Assert.Equal("NO", param["DID_PLAYER_EVER_WATCH_REWARD_AD"]);
+            Assert.Equal(4, param["PLAYER_TOTAL_REWARD_AD_COUNT"]);
+            Assert.Equal("NO", param["IS_FIRST_SESSION"]);
+            Assert.Equal("N/A", param["NEEDED_JEWELS_FOR_WHAT"]);
+            Assert.Equal("Lobby", param["WHERE"]);
+            Assert.Equal("Android", param["PLATFORM"]);
+            s.Run("click ToggleSound", "click OnPressButtonJewelShop", "wait 0.1", "click ItemJewelAd", "wait 2.1");
+            AppEventCommonParameters.SetCommonParamList(param, all);
+            Assert.Equal("YES", param["IS_SOUND_ON"]);
+            Assert.Equal("YES", param["DID_PLAYER_EVER_WATCH_REWARD_AD"]);
+            Assert.Equal(5, param["PLAYER_TOTAL_REWARD_AD_COUNT"]);
+            Assert.Equal(25, param["PLAYER_JEWEL_BALANCE_BEFORE_EVENT"]);
+            Assert.Equal(30, param["PLAYER_JEWEL_BALANCE_AFTER_EVENT"]);
+        }
+        File.Delete(prefs);
+    }
+
+    [Theory]
+    [InlineData(true, true, 0, 2, 1)]
+    [InlineData(false, true, 0, 2, 0)]
+    [InlineData(true, false, 0, 2, 0)]
+    [InlineData(true, true, 1, 9, 0)]
+    [InlineData(true, true, 1, 10, 0)]
+    [InlineData(true, true, 2, 9, 2)]
+    [InlineData(true, true, 1, 8, 2)]
+    public void LaunchFunnelLogsFirstSessionStepsOnceExcept97To99(bool firstPlayer, bool firstSession, int plays, int step, int logged)
+    {
+        using (var s = new Session())
+        {
+            s.Run("wait 0.1");
+            var player = Session.Find<PlayerDataManager>();
+            player.IsFirstPlayer = firstPlayer;
+            player.IsFirstSession = firstSession;
+            player.TotalPlayCount = plays;
+            var events = Session.Find<AppEventManager>();
+            int start = s.Log.Length;
+            events.SendAppEventInitialLaunchFunnel(step);
+            events.SendAppEventInitialLaunchFunnel(step);
+            Assert.Equal(logged, s.Log.Substring(start).Split('\n').Count(l => l.StartsWith("FB.LogAppEvent INITIAL_LAUNCH_FUNNEL")));
+        }
+    }
+
+    [Fact]
+    public void NothingIsSentBeforeFacebookIsInitialized()
+    {
+        using (var s = new Session())
+        {
+            typeof(Facebook.Unity.FB).GetProperty("IsInitialized").GetSetMethod(true).Invoke(null, new object[] { false });
+            Session.Find<AppEventManager>().SendAppEventJewelEarned(AppEventManager.EarnedBy.ETC, 1);
+            Assert.DoesNotContain("LogAppEvent JEWEL_EARNED", s.Log);
+            Assert.DoesNotContain("LogCustomEvent JEWEL_EARNED", s.Log);
+        }
+    }
+
+    [Theory]
+    [InlineData(AppEventManager.AdPlacement.Song_Unlock, AppEventManager.AdRewardReachedStep.Popup_Opened, "value=0 {AD_COMPLETED_STEP_REACHED=1. Popup Opened, AD_PLACEMENT=Song Unlock,")]
+    [InlineData(AppEventManager.AdPlacement.Continue, AppEventManager.AdRewardReachedStep.Clicked_ADWatching_Button, "value=0 {AD_COMPLETED_STEP_REACHED=2. Clicked ADWatching Button, AD_PLACEMENT=Continue,")]
+    [InlineData(AppEventManager.AdPlacement.Tile_Unlock, AppEventManager.AdRewardReachedStep.Completed, "value=1 {AD_COMPLETED_STEP_REACHED=3. Completed, AD_PLACEMENT=Tile Unlock,")]
+    public void ConversionRateNumbersTheStepAndCountsOnlyCompletion(AppEventManager.AdPlacement placement, AppEventManager.AdRewardReachedStep step, string logged)
+    {
+        using (var s = new Session())
+        {
+            Session.Find<AppEventManager>().SendAppEventAdRewardConversionRate(placement, step);
+            Assert.Contains("FB.LogAppEvent AD_REWARD_CONVERSION_RATE " + logged, s.Log);
+        }
+    }
+
     [Theory]
     [InlineData("$1.99", "$ 1.99")]
     [InlineData("₩1200", "₩ 1200")]
