@@ -251,6 +251,27 @@ public class ServiceTests
         }
     }
 
+    [Fact]
+    public void AppEventsScheduleAndCancelNotificationsAndResumeServices()
+    {
+        using (var s = new Session())
+        {
+            var scheduled = Assets.SimpleAndroidNotifications.NotificationManager.Scheduled;
+            s.Run("wait 4", "background");
+            Assert.Equal(new[] { 24.0, 48, 72 }, scheduled.Select(n => n.Delay.TotalHours));
+            Assert.Equal("Your cats miss you! Come back and play a song.", scheduled[0].Message);
+            Assert.All(scheduled.Skip(1), n => Assert.Contains(n.Message, new[] { "New high scores are waiting. Can you beat your best?", "The piano is getting lonely. Tap a few tiles today!" }));
+            Assert.All(scheduled, n => Assert.Equal("Tabby Tiles", n.Title));
+            var resumed = s.Run("wait 1", "foreground");
+            Assert.Empty(scheduled);
+            Assert.Contains("FB.ActivateApp", resumed);
+            Assert.Contains("WWW POST https://gamelog.example/api/ reqData={\"COMMON\":{\"platform\":\"android\",\"project\":\"pt\",\"deviceId\":\"", resumed);
+            Assert.Contains("\"byEvent\":\"resume\"}}", resumed);
+            s.Run("quit");
+            Assert.Equal(3, scheduled.Count);
+        }
+    }
+
     [Theory]
     [InlineData("$1.99", "$ 1.99")]
     [InlineData("₩1200", "₩ 1200")]
