@@ -272,6 +272,41 @@ public class ServiceTests
         }
     }
 
+    [Fact]
+    public void SoundsPlayByClipNameAndKeysThroughTheirSourceOnceStarted()
+    {
+        using (var s = new Session())
+        {
+            Assert.DoesNotContain("PlayOneShot", s.Run("press SoundKeyManager.play C4"));
+            var keys = s.Run("wait 0.1", "press SoundKeyManager.play C4", "press SoundKeyManager.play H9");
+            Assert.Contains("AudioSource.PlayOneShot C4", keys);
+            Assert.Contains("H9 does not exist", keys);
+            var played = s.Run("wait 4", "press UIPopupGDPR.OnEventClose", "press ItemListMusic[0].OnPressPlay", "wait 1", "click ButtonStart", "play 1");
+            Assert.Contains("SFX mcpt_lobby_play", played);
+            Assert.Contains("SFX mcpt_ingame_start_cat", played);
+            Assert.Contains("SFX E4", played);
+        }
+    }
+
+    [Theory]
+    [InlineData(0, true, "SFX mcpt_common_click")]
+    [InlineData(11, true, "SFX mcpt_result_popup_star_02")]
+    [InlineData(15, true, "SFX mcpt_result_popup_crown_03")]
+    [InlineData(17, true, "SFX mcpt_ingame_start_dog")]
+    [InlineData(18, true, "not set sound index")]
+    [InlineData(0, false, "")]
+    public void SoundEffectsPlayTheirClipWhileSoundIsOn(int index, bool on, string logged)
+    {
+        using (var s = new Session())
+        {
+            s.Run("wait 0.1");
+            SoundManager.Instance.offTheSFX = !on;
+            int start = s.Log.Length;
+            SoundSFX.Play((SFXIndex)index);
+            Assert.Equal(logged, s.Log.Substring(start).Trim());
+        }
+    }
+
     [Theory]
     [InlineData("$1.99", "$ 1.99")]
     [InlineData("₩1200", "₩ 1200")]
