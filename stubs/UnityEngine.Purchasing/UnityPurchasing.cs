@@ -128,17 +128,16 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(Product product)
             {
                 Debug.Log("UnityPurchasing.InitiatePurchase " + product.definition.id);
-                Action<float> answer = null;
-                answer = dt => { Engine.Tweens -= answer; Answer(product); };
-                Engine.Tweens += answer;
+                ((MonoBehaviour)listener).StartCoroutine(Answer(product));
             }
 
-            void Answer(Product product)
+            System.Collections.IEnumerator Answer(Product product)
             {
+                yield return null;
                 if (!StandardPurchasingModule.approveNext)
                 {
                     listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                    return;
+                    yield break;
                 }
                 StandardPurchasingModule.approveNext = false;
                 product.receipt = "{\"Store\":\"Test\",\"TransactionID\":\"" + Guid.NewGuid().ToString("N") + "\"}";
