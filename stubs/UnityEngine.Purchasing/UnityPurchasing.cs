@@ -124,13 +124,20 @@ namespace UnityEngine.Purchasing
                 };
             }
 
+            // The store answers on a later frame, as the billing dialog does.
             public void InitiatePurchase(Product product)
             {
                 Debug.Log("UnityPurchasing.InitiatePurchase " + product.definition.id);
+                ((MonoBehaviour)listener).StartCoroutine(Answer(product));
+            }
+
+            System.Collections.IEnumerator Answer(Product product)
+            {
+                yield return null;
                 if (!StandardPurchasingModule.approveNext)
                 {
                     listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                    return;
+                    yield break;
                 }
                 StandardPurchasingModule.approveNext = false;
                 product.receipt = "{\"Store\":\"Test\",\"TransactionID\":\"" + Guid.NewGuid().ToString("N") + "\"}";
