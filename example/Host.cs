@@ -98,8 +98,9 @@ public static class Host
         }
         var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(target)).First(t => t != null);
         var component = Active<Component>().Where(type.IsInstanceOfType).ElementAt(index);
-        var m = type.GetMethods().First(x => x.Name == method && x.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
-        var args = parts.Length > 1 ? new[] { Convert(parts[1], m.GetParameters()[0].ParameterType) } : new object[0];
+        int given = parts.Length > 1 ? 1 : 0;
+        var m = type.GetMethods().First(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= given && x.GetParameters().Length >= given);
+        var args = m.GetParameters().Select(p => p.Position < given ? Convert(parts[1], p.ParameterType) : p.DefaultValue).ToArray();
         try { m.Invoke(component, args); }
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
     }
