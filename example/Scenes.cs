@@ -321,6 +321,8 @@ public static class Scenes
         prefabs[pool.name] = pool.gameObject;
 
         var music = Add<ItemListMusic>(h, "ItemListMusic", Width, 160);
+        music.objButtonUnlockJewel = View("objButtonUnlockJewel", music.transform);
+        music.textPrice = Label(music.objButtonUnlockJewel.transform, "textPrice");
         FillViews(music);
         Bind(music.objButtonPlay, music.OnPressPlay);
         Bind(music.objButtonUnlockAd, music.OnPressUnlockAd);
@@ -328,6 +330,9 @@ public static class Scenes
         prefabs[music.name] = music.gameObject;
 
         var tile = View("ItemListTile", h, 180, 180, typeof(Image), typeof(Button)).AddComponent<ItemListTile>();
+        tile.ImageTile = tile.GetComponent<Image>();
+        tile.ObjButtonJewel = View("ObjButtonJewel", tile.transform);
+        tile.TextJewelPrice = Label(tile.ObjButtonJewel.transform, "TextJewelPrice");
         FillViews(tile);
         Bind(tile.ObjButtonAd, tile.OnPressAD);
         Bind(tile.ObjButtonJewel, tile.OnPressBuyByJewel);

@@ -45,10 +45,14 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                if (value && group)
+                // A group keeps one toggle on (allowSwitchOff off): switching off the only one leaves it on.
+                if (group && (value || !System.Array.Exists(FindObjectsOfType<Toggle>(), t => t.group == group && t.m_IsOn)))
+                {
+                    m_IsOn = true;
                     foreach (Toggle t in FindObjectsOfType<Toggle>())
                         if (t != this && t.group == group) t.isOn = false;
-                m_OnValueChanged.Invoke(value);
+                }
+                m_OnValueChanged.Invoke(m_IsOn);
             }
         }
     }
