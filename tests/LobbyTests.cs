@@ -69,4 +69,61 @@ public class LobbyTests
             }
         });
     }
+    [Fact]
+    public void UnlockingASongByJewelsOrByAdOpensItAndSavesIt()
+    {
+        WithPrefs("{\"GDPRNotice\":1,\"JewelCount\":100}", file =>
+        {
+            using (var s = new Session("--prefs", file))
+            {
+                s.Run("wait 4");
+                var songs = Songs(Session.Find<UILobby>().scrollRectMusic);
+                var log = s.Run("press ItemListMusic[2].OnPressUnlockJewel", "wait 0.1", "show");
+                Assert.Contains("jewels: 70", log);
+                Assert.Contains("UITopMenu/TextJewel: 70", log);
+                Assert.Contains("SFX mcpt_lobby_use_jewel", log);
+                Assert.Contains("SONG_UNLOCKED {COST_IN_JEWELS=30, COST_TYPE=Jewel, COUNT_UNLOCKED_SONGS=1,", log);
+                Assert.Contains("SONG_NUMBER=3, SONG_TITLE=Minuet in G, TILE=1, VERSION_MOBILE_CLIENT=1.3.0, WHERE=Lobby}", log);
+                Assert.Contains("PARAMETER=3,", log);
+                Assert.Contains("STEP=08. First Time Unlock Song", log);
+                Assert.DoesNotContain("textPrice", log);
+                Assert.Equal("P", Lock(songs[2]));
+
+                log = s.Run("press ItemListMusic[1].OnPressUnlockAd", "wait 0.1");
+                Assert.Contains("IronSource.showRewardedVideo", log);
+                Assert.Contains("SONG_UNLOCKED {COST_IN_JEWELS=0, COST_TYPE=AD, COUNT_UNLOCKED_SONGS=2,", log);
+                Assert.Equal(1, Count(log, "FB.LogAppEvent SONG_UNLOCKED"));
+                Assert.Equal(new[] { "P", "P", "P" }, songs.Select(Lock));
+                s.Run("quit");
+            }
+            var saved = File.ReadAllText(file);
+            Assert.Contains("\"ListLock\": \"0,0,0\"", saved);
+            Assert.Contains("\"UnlockedSongsCount\": 2", saved);
+        });
+    }
+
+    [Fact]
+    public void ShortOfJewelsOrOfflineTheSongStaysLocked()
+    {
+        using (var s = new Session())
+        {
+            s.Run("wait 4", "click OnEventClose", "wait 0.1");
+            var songs = Songs(Session.Find<UILobby>().scrollRectMusic);
+            var log = s.Run("press ItemListMusic[2].OnPressUnlockJewel", "wait 0.1", "show");
+            Assert.Contains("popups: PopupJewelShop(Clone)\n", log);
+            Assert.Contains("jewels: 25", log);
+            Assert.DoesNotContain("SONG_UNLOCKED", log);
+            Assert.Equal("J", Lock(songs[2]));
+            // What the jewels were needed for goes out with a purchase made in that shop.
+            StandardPurchasingModule.ApproveNextPurchaseForTest();
+            log = s.Run("click ItemJewel1", "wait 3", "show");
+            Assert.Contains("NEEDED_JEWELS_FOR_WHAT=Unlock Song", log);
+            Assert.Contains("UITopMenu/TextJewel: 75", log);
+
+            log = s.Run("click OnEventClose", "net off", "press ItemListMusic[1].OnPressUnlockAd", "wait 0.1", "show");
+            Assert.Contains("popups: PopupNetworkOffline(Clone)\n", log);
+            Assert.DoesNotContain("IronSource", log);
+            Assert.Equal(new[] { "P", "A", "J" }, songs.Select(Lock));
+        }
+    }
 }

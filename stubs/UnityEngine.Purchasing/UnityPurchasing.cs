@@ -127,10 +127,17 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(Product product)
             {
                 Debug.Log("UnityPurchasing.InitiatePurchase " + product.definition.id);
+                // The store answers on a later frame, never inside the call.
+                ((MonoBehaviour)listener).StartCoroutine(Answer(product));
+            }
+
+            System.Collections.IEnumerator Answer(Product product)
+            {
+                yield return null;
                 if (!StandardPurchasingModule.approveNext)
                 {
                     listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                    return;
+                    yield break;
                 }
                 StandardPurchasingModule.approveNext = false;
                 product.receipt = "{\"Store\":\"Test\",\"TransactionID\":\"" + Guid.NewGuid().ToString("N") + "\"}";
