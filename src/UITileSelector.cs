@@ -71,8 +71,6 @@ public class UITileSelector : MonoBehaviour
 		for (int i = 0; i < bttnLength; i++)
 		{
 			distReposition[i] = center.GetComponent<RectTransform>().position.x - tiles[i].GetComponent<RectTransform>().position.x;
-			distance[i] = Mathf.Abs(distReposition[i]);
-			
 			// Wraps a tile that has drifted too far past the center over to the other end,
 			// shifting it by the full loop. With 5 tiles and spacing 195, the threshold is 770 and
 			// the shift is 5 * 200 = 1000.
@@ -93,6 +91,9 @@ public class UITileSelector : MonoBehaviour
 				Vector2 newAnchoredPos = new Vector2(tmpX - (bttnLength * bttnDistance), tmpY);
 				tiles[i].GetComponent<RectTransform>().anchoredPosition = newAnchoredPos;
 			}
+
+			// Measured after the wrap, so a tile just moved to the center counts from there.
+			distance[i] = Mathf.Abs(center.GetComponent<RectTransform>().position.x - tiles[i].GetComponent<RectTransform>().position.x);
 		}
 		
 		// The equality test compares values taken from the same array. On a tie, every matching

@@ -126,4 +126,99 @@ public class LobbyTests
             Assert.Equal(new[] { "P", "A", "J" }, songs.Select(Lock));
         }
     }
+    [Fact]
+    public void TileCarouselUsesFreeSkinsAndUnlocksLockedOnes()
+    {
+        WithPrefs(Quiet, file =>
+        {
+            using (var s = new Session("--prefs", file))
+            {
+                s.Run("wait 4");
+                var sel = Session.Find<UITileSelector>();
+                Assert.Equal(7, sel.tiles.Length);
+                var log = s.Run("click RightArrow", "wait 1", "show");
+                Assert.Contains("textSelectedTileName: Pepper", log);
+                Assert.Contains("imgSelectedTile=lobby_tile_2", log);
+                Assert.DoesNotContain("TILE_CHANGED", log);
+                Assert.False(sel.objSelectedButton.activeSelf);
+                Assert.Equal(1, Session.Find<PlayerDataManager>().TileIndex);
+
+                log = s.Run("click 0", "wait 1", "show");
+                Assert.Contains("textSelectedTileName: Snowball", log);
+                Assert.Contains("imgSelectedTile=lobby_tile_1", log);
+                Assert.Contains("TILE_TYPE_BEFORE=1, TILE_TYPE_NEW=0,", log);
+                Assert.True(sel.objSelectedButton.activeSelf);
+                Assert.Equal(0, PlayerPrefs.GetInt("TileIndex", -1));
+
+                log = s.Run("click 2", "wait 1", "press ItemListTile[2].OnPressAD", "wait 0.1", "show");
+                Assert.Contains("TILE_UNLOCKED {COST_IN_JEWELS=0, COST_TYPE=AD, COUNT_UNLOCKED_TILES=2,", log);
+                Assert.Contains("TILE_NAME=Pepper, TILE_NUMBER=3,", log);
+                Assert.Contains("imgSelectedTile=lobby_tile_3", log);
+                Assert.True(sel.objSelectedButton.activeSelf);
+                Assert.False(sel.tiles[2].GetComponent<ItemListTile>().ObjButtonAd.activeSelf);
+                Assert.Equal(2, PlayerPrefs.GetInt("TileIndex", -1));
+
+                log = s.Run("click 4", "wait 1", "press ItemListTile[4].OnPressBuyByJewel", "wait 0.1", "show");
+                Assert.Contains("jewels: 5", log);
+                Assert.Contains("TILE_UNLOCKED {COST_IN_JEWELS=20, COST_TYPE=Jewel,", log);
+                Assert.Contains("imgSelectedTile=lobby_tile_5", log);
+                Assert.DoesNotContain("Panel/4/ObjButtonJewel", log);
+                Assert.Equal("0,0,0,1,0,2,2", PlayerPrefs.GetString("TileLock"));
+                Assert.Equal(4, PlayerPrefs.GetInt("TileIndex", -1));
+
+                log = s.Run("click 5", "wait 1", "press ItemListTile[5].OnPressBuyByJewel", "wait 0.1", "show");
+                Assert.Contains("popups: PopupJewelShop(Clone)\n", log);
+                Assert.Equal(AppEventManager.NeededJewelsForWhat.Unlock_Tile, AppEventManager.m_TempBox.jewelCategory);
+                Assert.Contains("Panel/5/ObjButtonJewel/TextJewelPrice: 40", log);
+            }
+        });
+    }
+
+    [Fact]
+    public void ArrowsStopAtTheEndsWhileTheCarouselWraps()
+    {
+        WithPrefs("{\"GDPRNotice\":1,\"TileIndex\":0}", file =>
+        {
+            using (var s = new Session("--prefs", file))
+            {
+                s.Run("wait 4");
+                var sel = Session.Find<UITileSelector>();
+                Assert.False(sel.leftArrow.activeSelf);
+                s.Run("press UITileSelector.SelectTileWithArrow false", "wait 1");
+                Assert.Equal(0, sel.selectedTileIndex);
+                // The last skin waits on the left of the first: a drag of one step to the right lands on it.
+                Assert.Equal(-200, sel.tiles[6].transform.localPosition.x);
+                sel.BeginDrag();
+                sel.panel.anchoredPosition = new Vector2(190, 0);
+                s.Run("wait 0.5");
+                sel.EndDrag();
+                var log = s.Run("wait 0.5", "show");
+                Assert.Contains("textSelectedTileName: Moonbeam", log);
+                Assert.Equal(200, sel.panel.anchoredPosition.x);
+                Assert.Equal(0, Session.Find<PlayerDataManager>().TileIndex);
+                Assert.False(sel.rightArrow.activeSelf);
+                log = s.Run("click LeftArrow", "wait 1", "show");
+                Assert.Contains("textSelectedTileName: Captain Woof", log);
+                Assert.True(sel.rightArrow.activeSelf && sel.leftArrow.activeSelf);
+            }
+        });
+    }
+
+    [Theory]
+    [InlineData(0, false)]
+    [InlineData(2, true)]
+    public void NewBadgeShowsOnLaterSkinsOnceADayHasPassed(int days, bool badge)
+    {
+        long date = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - days * 86400 - 60;
+        WithPrefs("{\"GDPRNotice\":1,\"WDate\":" + date + "}", file =>
+        {
+            using (var s = new Session("--prefs", file))
+            {
+                s.Run("wait 4");
+                var badges = Session.Find<UITileSelector>().tiles.Select(t => t.GetComponent<ItemListTile>().NewBadge.activeSelf);
+                Assert.Equal(Enumerable.Range(0, 7).Select(i => badge && i >= 6), badges);
+                Assert.Equal(badge, PlayerPrefs.GetInt("IsUnlockAfterDay1") == 1);
+            }
+        });
+    }
 }
