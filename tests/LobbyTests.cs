@@ -221,4 +221,79 @@ public class LobbyTests
             }
         });
     }
+    /// <summary>A finger drag of dy on the panel through its EventTrigger, as the scene binds it; flick is the last frame's move.</summary>
+    static void Drag(ScrollRect panel, float dy, float flick = 0, bool release = true)
+    {
+        var trigger = panel.GetComponent<EventTrigger>();
+        trigger.Fire(EventTriggerType.BeginDrag, new PointerEventData { position = new Vector2(500, 800) });
+        trigger.Fire(EventTriggerType.Drag, new PointerEventData { position = new Vector2(500, 800 + dy) });
+        if (release) trigger.Fire(EventTriggerType.EndDrag, new PointerEventData { position = new Vector2(500, 800 + dy), delta = new Vector2(0, flick) });
+    }
+
+    /// <summary>Music, like and tile panel heights, then which of list scrolling, tile picker, arrows and select button are on.</summary>
+    static string Panels(UILobby l)
+    {
+        Func<ScrollRect, float> y = r => r.transform.localPosition.y;
+        return y(l.scrollRectMusic) + " " + y(l.scrollRectLike) + " " + y(l.scrollRectTile) + " " + (l.scrollRectMusic.enabled ? "S" : "-") + (l.scrollRectLike.enabled ? "S" : "-")
+            + (l.objTileContent.activeSelf ? "T" : "-") + (l.ObjTileArrowGroup.activeSelf ? "A" : "-") + (l.uiTileSelector.objSelectedButton.activeSelf ? "B" : "-");
+    }
+
+    [Fact]
+    public void DraggingTheListRaisesAndLowersThePanels()
+    {
+        using (var s = new Session("Lobby"))
+        {
+            s.Run("wait 0.5");
+            var l = Session.Find<UILobby>();
+            Assert.Equal("-434 -434 320 -STAB", Panels(l));
+            Drag(l.scrollRectMusic, 100);
+            Assert.Equal("-334 -434 420 -STAB", Panels(l));
+            Drag(l.scrollRectMusic, 400, 0, false);
+            Assert.Equal("-193 -434 570 -STAB", Panels(l));
+            Drag(l.scrollRectMusic, 400);
+            s.Run("wait 1");
+            Assert.Equal("-193 -193 570 SS---", Panels(l));
+            Assert.True(l.objSelectedTile.activeSelf);
+            Drag(l.scrollRectMusic, -500, -30, false);
+            Assert.Equal("-434 -193 320 SS---", Panels(l));
+            Drag(l.scrollRectMusic, -50, -30);
+            s.Run("wait 1");
+            Assert.Equal("-434 -434 320 -STAB", Panels(l));
+            Assert.False(l.objSelectedTile.activeSelf);
+
+            s.Run("click ToggleLike", "wait 0.1");
+            Drag(l.scrollRectLike, 30, 25);
+            s.Run("wait 1");
+            Assert.Equal("-193 -193 570 -S-AB", Panels(l));
+            Drag(l.scrollRectLike, -200);
+            s.Run("wait 1");
+            Assert.Equal("-434 -434 320 --TAB", Panels(l));
+        }
+    }
+
+    [Fact]
+    public void PanelMovesOnlyWithTheListAtItsTopAndSnapsByHalfway()
+    {
+        using (var s = new Session("Lobby"))
+        {
+            s.Run("wait 0.5");
+            var l = Session.Find<UILobby>();
+            // Released below halfway (-313.5) without a flick it stays; a flick of 20 raises it.
+            Drag(l.scrollRectMusic, 120);
+            s.Run("wait 1");
+            Assert.Equal("-314 -434 440 -STAB", Panels(l));
+            Drag(l.scrollRectMusic, 10, 20);
+            s.Run("wait 1");
+            Assert.Equal("-193 -193 570 SS---", Panels(l));
+            // Scrolled inside the list, a drag down scrolls the list, not the panel.
+            l.scrollRectMusic.normalizedPosition = new Vector2(0, 0.5f);
+            Drag(l.scrollRectMusic, -100, -30);
+            s.Run("wait 1");
+            Assert.Equal("-193 -193 570 SS---", Panels(l));
+            l.scrollRectMusic.normalizedPosition = new Vector2(0, 1);
+            Drag(l.scrollRectMusic, -130);
+            s.Run("wait 1");
+            Assert.Equal("-434 -434 320 -STAB", Panels(l));
+        }
+    }
 }
