@@ -296,4 +296,40 @@ public class LobbyTests
             Assert.Equal("-434 -434 320 -STAB", Panels(l));
         }
     }
+    [Fact]
+    public void TopMenuSoundShopCreditsRankAndJewels()
+    {
+        WithPrefs(Quiet, file =>
+        {
+            using (var s = new Session("--prefs", file))
+            {
+                s.Run("wait 4");
+                var log = s.Run("click ToggleSound", "click OnPressButtonCredits", "wait 0.1", "click OnEventClose", "click ToggleLike", "click RightArrow", "wait 1");
+                Assert.Equal(1, Count(log, "SFX "));
+                Assert.Equal(0, PlayerPrefs.GetInt("SoundEffect", -1));
+                log = s.Run("click ToggleSound", "click ToggleMusic", "wait 0.1");
+                Assert.Contains("SFX mcpt_common_click", log);
+                Assert.Equal(1, PlayerPrefs.GetInt("SoundEffect", -1));
+                s.Run("quit");
+            }
+            using (var s = new Session("--prefs", file))
+            {
+                var log = s.Run("wait 4", "click OnEventClose", "click OnPressButtonCredits", "wait 0.1", "show");
+                Assert.Contains("popups: PopupCredit(Clone)\n", log);
+                log = s.Run("click OnEventClose", "click OnPressButtonJewelShop", "wait 0.1", "show");
+                Assert.Contains("popups: PopupJewelShop(Clone)\n", log);
+                Assert.Equal(AppEventManager.NeededJewelsForWhat.NULL, AppEventManager.m_TempBox.jewelCategory);
+                log = s.Run("click ItemJewelAd", "wait 1.5", "show");
+                Assert.Contains("UITopMenu/TextJewel: 30", log);
+                log = s.Run("click OnEventClose", "net off", "click OnPressButtonJewelShop", "wait 0.1", "show");
+                Assert.Contains("popups: PopupNetworkOffline(Clone)\n", log);
+
+                log = s.Run("click OnPressButtonRank");
+                Assert.Contains("PlayGamesPlatform.Authenticate signed in\nGPGS LoginCallBack : result = True\nPlayGamesPlatform.ShowLeaderboardUI", log);
+                log = s.Run("click OnPressButtonRank");
+                Assert.DoesNotContain("Authenticate", log);
+                Assert.Contains("PlayGamesPlatform.ShowLeaderboardUI", log);
+            }
+        });
+    }
 }
