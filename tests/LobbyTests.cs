@@ -332,4 +332,22 @@ public class LobbyTests
             }
         });
     }
+    [Fact]
+    public void EscapeAsksAndOkQuitsTheApp()
+    {
+        WithPrefs(Quiet, file =>
+        {
+            using (var s = new Session("--prefs", file))
+            {
+                var log = s.Run("wait 4", "key Escape", "wait 0.1", "show", "click OnEventClose", "wait 0.1", "show");
+                Assert.Contains("popups: PopupQuitGame(Clone)\n", log);
+                Assert.EndsWith("popups: \n", log.Substring(0, log.LastIndexOf("popups: ") + 9));
+                Assert.False(Engine.QuitRequested);
+                log = s.Run("key Escape", "wait 0.1", "click OnEventOK");
+                Assert.True(Engine.QuitRequested);
+                Assert.Contains("Notifications cancelled\nNotification scheduled in 1.00:00:00", log);
+            }
+            Assert.Contains("\"FirstPlay\": 0", File.ReadAllText(file));
+        });
+    }
 }
