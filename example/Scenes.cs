@@ -257,6 +257,7 @@ public static class Scenes
         var gm = Add<GameManager>(t, "GameManager");
         gm.canvasScaler = canvas.GetComponent<CanvasScaler>();
         gm.ImgBG = Add<Image>(canvas.transform, "ImgBG", Width, Height);
+        gm.ImgBG.transform.localPosition = new Vector3(0, Height / 2, 0);   // full screen: its position is the middle
         gm.tileRowContainer = View("TileRowContainer", canvas.transform, Width, Height).transform;
         gm.arraySpriteBG = new[] { Art("bg_1"), Art("bg_2"), Art("bg_3") };
         gm.UIJewel = View("UIJewel", canvas.transform);

@@ -25,6 +25,7 @@ public class ItemListMusic : MonoBehaviour
 
         MonoSingleton<LocalizingStringManager>.Inst.SetFont(textTitle);
         MonoSingleton<LocalizingStringManager>.Inst.SetFont(textComposer);
+        MonoSingleton<LocalizingStringManager>.Inst.SetFont(textBestScore);
 
         textNumber.text = (index + 1).ToString();
         textTitle.text = music.musicTitle;

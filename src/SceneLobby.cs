@@ -44,7 +44,7 @@ public class SceneLobby : SceneClass
 				MonoSingleton<LocalizingStringManager>.Inst.SetLangValue (ui.TextDesc, "POPUP_UPDATED_V_1_3_0");
 			}
 		}
-		if (PlayerPrefsX.GetInt (this.KEY_GDPR_NOTICE, 0) == 0 && FindObjectOfType<UIPopupGDPR> () == null)
+		if (PlayerPrefsX.GetInt (this.KEY_GDPR_NOTICE, 0) == 0)
 		{
 			MonoSingleton<PopupManager>.Inst.Open (PopupType.PopupGDPR, null, null, CheckGDPRNotice);
 		}

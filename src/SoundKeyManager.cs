@@ -22,8 +22,7 @@ public class SoundKeyManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A static relay. It does nothing while no listener is attached. This file only ever detaches
-    /// playKey, in OnDestroy.
+    /// A static relay. It does nothing while no listener is attached.
     /// </summary>
     public static void play(string _note)
     {

@@ -258,11 +258,11 @@ public class LobbyTests
             var log = s.Run("wait 4", "show", "touch", "touch", "click OnPressButtonShowDetails");
             Has(log, "popups: PopupGDPR(Clone)\n", "STEP=02. First Game Screen is Displayed", "Application.OpenURL http://policy.publisher.example/pp.html");
             Assert.Equal(2, Count(log, "STEP=03. First Time Touched")); // Facebook and Appboy, once
-            log = s.Run(PlayAndFail.Split('|'));
+            log = s.Run(new[] { "press UIPopupGDPR.OnEventClose" }.Concat(PlayAndFail.Split('|')).ToArray());
             Has(log, "STEP=07. Back To Lobby", "scene: Lobby");
-            Assert.Equal(1, Count(log.Substring(log.LastIndexOf("popups:")), "PopupGDPR"));
+            Assert.DoesNotContain("PopupGDPR", log.Substring(log.LastIndexOf("popups:")));
             Assert.DoesNotContain("PopupCrossPromotion", log);
-            s.Run("press UIPopupGDPR.OnEventClose", "quit");
+            s.Run("quit");
             Has(File.ReadAllText(file), "\"GDPRNotice\": 1");
         }, (s, file) =>
         {

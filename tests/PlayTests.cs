@@ -140,10 +140,12 @@ public class PlayTests
             s.Run("click ButtonResume");
             Assert.True(gm.isPlaying);
             Assert.Equal(new[] { 18, 19, 0, 130 }, new[] { gm.clearRow, gm.curScore, gm.tier, (int)gm.curBPM });
-            Assert.Contains("textPriceOfRevive: x10", s.Run("play 2", "tap wrong", "wait 2.1", "show"));
+            Assert.Contains("textPriceOfRevive: x10", s.Run("play 2", "wait 3.5", "show"));  // a missed row
             Assert.Contains("jewels: 15\npopups: \n", s.Run("press UIPopupContinueGame.OnPressButtonReviveForJewel", "wait 0.1", "show"));
             Assert.Contains("COST_IN_JEWELS=10, COST_TYPE=Jewel", Event(s, "GAME_CONTINUED"));
-            Assert.Contains("textPriceOfRevive: x20", s.Run("click ButtonResume", "play 1", "tap wrong", "wait 3.1", "show"));
+            s.Run("click ButtonResume", "wait 0.5", "play 1");  // the missed tile was pulled up to the middle
+            Assert.Equal(new[] { 22, 22 }, new[] { gm.clearRow, gm.curScore });
+            Assert.Contains("textPriceOfRevive: x20", s.Run("tap wrong", "wait 3.1", "show"));
             var shown = s.Run("press UIPopupContinueGame.OnPressButtonReviveForJewel", "wait 3", "show");
             // the countdown stops while the shop is open, and starts again when it closes
             Shows(shown, "jewels: 15\npopups: PopupContinueGame(Clone), PopupJewelShop(Clone)", "textRemainTime: 7");

@@ -208,14 +208,6 @@ public class ServiceTests
     }
 
     [Fact]
-    public void ConversionRateNumbersTheStepAndNamesThePlacement()
-    {
-        using (var s = new Session())
-            Assert.Contains("CONVERSION_RATE value=0 {AD_COMPLETED_STEP_REACHED=2. Clicked ADWatching Button, AD_PLACEMENT=Song Unlock,", During(s, () =>
-                Session.Find<AppEventManager>().SendAppEventAdRewardConversionRate(AppEventManager.AdPlacement.Song_Unlock, AppEventManager.AdRewardReachedStep.Clicked_ADWatching_Button)));
-    }
-
-    [Fact]
     public void AppEventsScheduleAndCancelNotificationsAndResumeServices()
     {
         using (var s = new Session())

@@ -44,6 +44,7 @@ public class StartTests
             Assert.Equal(date, PlayerPrefs.GetInt("WDate"));
             Assert.False(Session.Find<PlayerDataManager>().IsFirstPlayer);
             Assert.DoesNotContain("GPGS LoginCallBack", s.Log);
+            Assert.DoesNotContain("INITIAL_LAUNCH_FUNNEL", s.Log);
         }
         File.Delete(prefs);
     }
@@ -71,15 +72,16 @@ public class StartTests
     }
 
     [Theory]
-    [InlineData("Korean", "TitleName: 태비 타일", "Title=title_kr")]
-    [InlineData("Japanese", "TitleName: タビー・タイル [font Japanese]", "Title=title_en")]
-    public void LanguageChoosesStringsSpriteAndFont(string language, string title, string sprite)
+    [InlineData("Korean", "TitleName: 태비 타일", "Title=title_kr", "textBestScore: 최고 점수 0\n")]
+    [InlineData("Japanese", "TitleName: タビー・タイル [font Japanese]", "Title=title_en", "textBestScore: ベスト 0 [font Japanese]\n")]
+    public void LanguageChoosesStringsSpriteAndFont(string language, string title, string sprite, string bestScore)
     {
         using (var s = new Session("--lang", language))
         {
             var shown = s.Run("wait 0.1", "show");
             Assert.Contains(title, shown);
             Assert.Contains(sprite, shown);
+            Assert.Contains(bestScore, s.Run("wait 4", "show"));
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity.FB): initializes at once and logs what it is asked.
+// Stand-in for the Facebook SDK (Facebook.Unity.FB): initializes on the next frame and logs what it is asked.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -15,9 +15,8 @@ namespace Facebook.Unity
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
         {
-            IsInitialized = true;
             Debug.Log("FB.Init");
-            if (onInitComplete != null) onInitComplete();
+            Engine.NextFrame(() => { IsInitialized = true; if (onInitComplete != null) onInitComplete(); });
         }
 
         public static void ActivateApp() { Debug.Log("FB.ActivateApp"); }

@@ -14,6 +14,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
+        static readonly List<Action> later = new List<Action>();
         internal static int frameCount;
 
         public static event Action<float> Tweens;
@@ -23,9 +24,14 @@ namespace UnityEngine
         public static bool QuitRequested;
         public static IEnumerable<GameObject> Roots { get { return roots.Where(r => !r.destroyed).ToArray(); } }
 
+        /// <summary>Runs the action in the next frame, after the coroutines: an SDK's callback that comes later.</summary>
+        public static void NextFrame(Action action) { later.Add(action); }
+
         public static void Frame()
         {
             frameCount++;
+            var due = later.ToArray();
+            later.Clear();
             Time.deltaTime = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
             Time.time += Time.deltaTime;
             foreach (var b in behaviours.ToArray())
@@ -35,6 +41,8 @@ namespace UnityEngine
             foreach (var c in coroutines.ToArray())
                 if (!c.done && c.Ready()) c.Step();
             coroutines.RemoveAll(c => c.done);
+            foreach (var a in due)
+                try { a(); } catch (Exception e) { Debug.LogException(e); }
             if (Tweens != null)
                 try { Tweens(Time.deltaTime); } catch (Exception e) { Debug.LogException(e); }
             EndOfFrame();
@@ -78,7 +86,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var r in Roots) DestroyNow(r);
-            roots.Clear(); behaviours.Clear(); coroutines.Clear(); pendingDestroy.Clear();
+            roots.Clear(); behaviours.Clear(); coroutines.Clear(); pendingDestroy.Clear(); later.Clear();
             PendingScene = null; QuitRequested = false; Time.time = 0;
         }
 
