@@ -111,10 +111,11 @@ public static class Host
         return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
     }
 
-    /// <summary>click NAME: a Button's onClick, or a Toggle flipped, on the active GameObject of that name.</summary>
+    /// <summary>click NAME: a Button's onClick, or a Toggle flipped, on the active GameObject of that name; else a Button labelled NAME.</summary>
     static void Click(string name)
     {
-        var button = Active<Button>().LastOrDefault(b => b.name == name);
+        var buttons = Active<Button>().ToArray();
+        var button = buttons.LastOrDefault(b => b.name == name) ?? buttons.LastOrDefault(b => b.GetComponentInChildren<Text>()?.text == name);
         if (button != null) { button.onClick.Invoke(); return; }
         var toggle = Active<Toggle>().Last(t => t.name == name);
         toggle.isOn = !toggle.isOn;

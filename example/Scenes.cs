@@ -30,8 +30,7 @@ public static class Scenes
         if (scene != "FirstLoad" && scene != "TestTool") Managers(true);
         if (scene == "TestTool") Managers(false);
         Engine.ActiveSceneName = scene;
-        if (scene == "FirstLoad") Engine.Scenes[scene]();
-        else { Engine.Scenes[scene](); }
+        Engine.Scenes[scene]();
     }
 
     // ---- helpers ----
@@ -407,6 +406,8 @@ public static class Scenes
             }
             shop.itemAd = JewelItem(p.transform, "ItemJewelAd", 5, 0);
             Bind(shop.itemAd.gameObject, shop.OnPressShowAd);
+            shop.ObjIOSRestorePurchaseButton = View("OnPressRestorePurchase", p.transform);
+            Bind(shop.ObjIOSRestorePurchaseButton, shop.OnPressRestorePurchase);
         }
         var free = p as UIPopupJewelShopFree;
         if (free != null)

@@ -15,7 +15,6 @@ public class ItemListMusic : MonoBehaviour
     public GameObject objButtonUnlockAd;
     public GameObject objButtonUnlockJewel;
     public Text textPrice;
-    public GameObject objLock;
 
     private Music music;
 
@@ -41,9 +40,6 @@ public class ItemListMusic : MonoBehaviour
         objButtonUnlockAd.SetActive(music.IsLocked && music.price == 0);
         objButtonUnlockJewel.SetActive(music.IsLocked && music.price != 0);
         textPrice.text = music.price.ToString();
-
-        if (objLock)
-            objLock.SetActive(music.IsLocked);
     }
 
     public void OnPressPlay()

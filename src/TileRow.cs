@@ -131,9 +131,6 @@ public class TileRow : MonoBehaviour
 
     public void OnPressButtonStart()
     {
-        if (!objButtonStart.activeSelf)
-            return;
-
         objButtonStart.SetActive(false);
         MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._05TouchedStartTile);
         MonoSingleton<GameManager>.Inst.OnPressButtonStart(GameManager.GameMode.Normal);
@@ -145,9 +142,6 @@ public class TileRow : MonoBehaviour
     /// </summary>
     public void OnPressButtonResume()
     {
-        if (!objButtonResume.activeSelf)
-            return;
-
         objButtonResume.SetActive(false);
 
         var gm = MonoSingleton<GameManager>.Inst;

@@ -6,13 +6,11 @@ public class UIManager : MonoSingleton<UIManager>
 
     public void ShowLoading()
     {
-        if (objLoading)
-            objLoading.SetActive(true);
+        objLoading.SetActive(true);
     }
 
     public void HideLoading()
     {
-        if (objLoading)
-            objLoading.SetActive(false);
+        objLoading.SetActive(false);
     }
 }

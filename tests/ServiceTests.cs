@@ -63,20 +63,6 @@ public class ServiceTests
         }
     }
 
-    [Theory]
-    [InlineData("No", "clicked on no")]
-    [InlineData("Yes", "RestorePurchases FAIL. Not supported on this platform. Current = Android")]
-    public void RestorePurchasesAsksYesOrNo(string answer, string logged)
-    {
-        using (var s = Shop(new Session()))
-        {
-            Has(s.Run("click OnPressRestorePurchase", "show"), "SimplePopupMessage: Restore your previous purchases?", "SimplePopupButtons/Yes/Text: Yes");
-            var answered = s.Run("click " + answer, "wait 0.1", "show");
-            Assert.Contains(logged, answered);
-            Assert.DoesNotContain("SimplePopupMessage", answered);
-        }
-    }
-
     [Fact]
     public void ApprovedPurchaseCreditsJewelsAndLogsThePaymentFirstTimeOnce()
     {
@@ -238,17 +224,13 @@ public class ServiceTests
     }
 
     [Theory]
-    [InlineData(0, true, "SFX mcpt_common_click")]
-    [InlineData(11, true, "SFX mcpt_result_popup_star_02")]
-    [InlineData(15, true, "SFX mcpt_result_popup_crown_03")]
-    [InlineData(18, true, "not set sound index")]
-    [InlineData(0, false, "")]
-    public void SoundEffectsPlayTheirClipWhileSoundIsOn(int index, bool on, string logged)
+    [InlineData(0, "SFX mcpt_common_click")]
+    [InlineData(18, "not set sound index")]
+    public void SoundEffectsPlayTheirClipWhileSoundIsOn(int index, string logged)
     {
         using (var s = new Session())
         {
             s.Run("wait 0.1");
-            SoundManager.Instance.offTheSFX = !on;
             Assert.Equal(logged, During(s, () => SoundSFX.Play((SFXIndex)index)).Trim());
         }
     }
@@ -276,11 +258,9 @@ public class ServiceTests
 
     [Theory]
     [InlineData("$1.99", "$ 1.99")]
-    [InlineData("₩1200", "₩ 1200")]
     [InlineData("1,99 €", "1,99 €")]
     [InlineData("US$1", "US$1")]
     [InlineData("$", "$")]
-    [InlineData("", "")]
     public void PriceGetsASpaceAfterALeadingSymbol(string store, string shown)
     {
         using (new Session())

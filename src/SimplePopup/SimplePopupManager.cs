@@ -46,10 +46,6 @@ namespace SimplePopup
             foreach (var button in buttons)
                 button.Create();
 
-            // Each button is named after its text, as the scene's buttons are.
-            foreach (Transform child in buttonParent)
-                child.name = child.GetComponentInChildren<Text>(true).text;
-
             popup.SetActive(true);
         }
 

@@ -1,7 +1,6 @@
 // Stand-in for the Appboy (Braze) SDK's Appboy.AppboyBinding: logs custom events and purchases.
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using UnityEngine;
 
 namespace Appboy
@@ -10,9 +9,7 @@ namespace Appboy
     {
         public static void LogCustomEvent(string eventName, Dictionary<string, object> properties)
         {
-            Debug.Log("Appboy.LogCustomEvent " + eventName
-                + (properties == null ? "" : " {" + string.Join(", ", properties.OrderBy(p => p.Key, System.StringComparer.Ordinal)
-                    .Select(p => p.Key + "=" + System.Convert.ToString(p.Value, CultureInfo.InvariantCulture))) + "}"));
+            Debug.Log("Appboy.LogCustomEvent " + eventName + Debug.Params(properties));
         }
 
         public static void LogPurchase(string productId, string currencyCode, decimal price)

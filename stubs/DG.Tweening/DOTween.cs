@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum Ease { Linear, InQuad, OutQuad, InCubic, OutCubic }
+    public enum Ease { Linear, OutQuad = 2, InCubic }
 
     public abstract class Tween
     {
@@ -21,10 +21,8 @@ namespace DG.Tweening
         {
             switch (e)
             {
-                case Ease.InQuad: return t * t;
                 case Ease.OutQuad: return t * (2 - t);
                 case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1 - (1 - t) * (1 - t) * (1 - t);
                 default: return t;
             }
         }

@@ -1,7 +1,6 @@
 // Stand-in for the Facebook SDK (Facebook.Unity.FB): initializes on the next frame and logs what it is asked.
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -25,8 +24,7 @@ namespace Facebook.Unity
         {
             Debug.Log("FB.LogAppEvent " + logEvent
                 + (valueToSum.HasValue ? " value=" + valueToSum.Value.ToString(CultureInfo.InvariantCulture) : "")
-                + (parameters == null ? "" : " {" + string.Join(", ", parameters.OrderBy(p => p.Key, System.StringComparer.Ordinal)
-                    .Select(p => p.Key + "=" + System.Convert.ToString(p.Value, CultureInfo.InvariantCulture))) + "}"));
+                + Debug.Params(parameters));
         }
     }
 }

@@ -16,30 +16,18 @@ public class IronSource
 
     public bool isInterstitialReady() { return true; }
 
-    public void showInterstitial()
-    {
-        Debug.Log("IronSource.showInterstitial");
-        IronSourceEvents.InterstitialShown();
-    }
+    public void showInterstitial() { Debug.Log("IronSource.showInterstitial"); }
 }
 
 public static class IronSourceEvents
 {
     public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
     public static event Action onRewardedVideoAdClosedEvent;
-    public static event Action onInterstitialAdShowSucceededEvent;
-    public static event Action onInterstitialAdClosedEvent;
 
     internal static void RewardedVideoWatched(IronSourcePlacement p)
     {
         onRewardedVideoAdRewardedEvent?.Invoke(p);
         onRewardedVideoAdClosedEvent?.Invoke();
-    }
-
-    internal static void InterstitialShown()
-    {
-        onInterstitialAdShowSucceededEvent?.Invoke();
-        onInterstitialAdClosedEvent?.Invoke();
     }
 }
 

@@ -27,8 +27,6 @@ namespace SimpleJSON
 
         public JSONNode this[string key] { get { var o = token as JObject; return new JSONNode(o == null ? null : o[key]); } }
 
-        public JSONNode this[int i] { get { var a = token as JArray; return new JSONNode(a == null || i < 0 || i >= a.Count ? null : a[i]); } }
-
         public static implicit operator string(JSONNode n)
         {
             if (n == null || n.token == null || n.token.Type == JTokenType.Null) return null;
@@ -42,8 +40,6 @@ namespace SimpleJSON
         }
 
         public float AsFloat { get { return (float)AsDouble; } }
-
-        public int AsInt { get { return (int)AsDouble; } }
 
         public IEnumerator<JSONNode> GetEnumerator()
         {

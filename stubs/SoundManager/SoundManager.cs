@@ -1,6 +1,5 @@
 // Stand-in for the SoundManager plug-in: plays SFX clips by name (logs them) from a hidden object it creates.
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class SoundManager : MonoBehaviour
@@ -10,7 +9,6 @@ public class SoundManager : MonoBehaviour
     public bool offTheSFX;
     static SoundManager instance;
     AudioSource source;
-    readonly Dictionary<string, float> capTimes = new Dictionary<string, float>();
 
     public static SoundManager Instance
     {
@@ -35,14 +33,7 @@ public class SoundManager : MonoBehaviour
         return m.offTheSFX ? null : m.source;
     }
 
-    public static AudioSource PlayCappedSFX(string name, string cappedID)
-    {
-        var m = Instance;
-        float last;
-        if (m.capTimes.TryGetValue(cappedID, out last) && last == Time.time) return null;
-        m.capTimes[cappedID] = Time.time;
-        return m.Play(name, false, null);
-    }
+    public static AudioSource PlayCappedSFX(string name, string cappedID) { return Instance.Play(name, false, null); }
 
     public string GetGroupName(string clipName) { return clipName; }
 

@@ -67,9 +67,7 @@ namespace UnityEngine.UI
 
     public class ScrollRect : MonoBehaviour
     {
-        public RectTransform content;
         public Vector2 normalizedPosition = new Vector2(0, 1);
-        public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition.y = value; } }
     }
 
     public class GridLayoutGroup : MonoBehaviour
@@ -79,6 +77,5 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : MonoBehaviour
     {
-        public Vector2 referenceResolution = new Vector2(800, 600);
     }
 }

@@ -4,16 +4,14 @@ using System;
 namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Indonesian = 20, Japanese = 22, Korean = 23, Portuguese = 28, Spanish = 34, Thai = 36, Turkish = 37, Vietnamese = 39, Unknown = 42 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
+    public enum LogType { Error, Warning = 2, Log, Exception }
+    public enum SystemLanguage { English = 10, Indonesian = 20, Japanese = 22, Korean = 23, Portuguese = 28, Spanish = 34, Thai = 36, Turkish = 37, Vietnamese = 39 }
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
 
-        public static event LogCallback logMessageReceived;
         public static string dataPath { get; set; } = Environment.CurrentDirectory;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -35,12 +33,6 @@ namespace UnityEngine
             Engine.Broadcast("OnApplicationQuit");
             PlayerPrefs.Save();
             Engine.QuitRequested = true;
-        }
-
-        internal static void RaiseLog(string condition, string stackTrace, LogType type)
-        {
-            LogCallback h = logMessageReceived;
-            if (h != null) h(condition, stackTrace, type);
         }
     }
 

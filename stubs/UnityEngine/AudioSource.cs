@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public void Play() { Debug.Log("AudioSource.Play " + (clip ? clip.name : "null")); }
         public void PlayOneShot(AudioClip clip) { Debug.Log("AudioSource.PlayOneShot " + (clip ? clip.name : "null")); }
     }
 }

@@ -12,16 +12,13 @@ namespace UnityEngine
 
     public class WWW
     {
-        public WWW(string url) { Debug.Log("WWW GET " + url); }
         public WWW(string url, WWWForm form) { Debug.Log("WWW POST " + url + " " + string.Join("&", form.fields.ToArray())); }
         public bool isDone { get { return true; } }
         public string error { get { return null; } }
-        public string text { get { return ""; } }
     }
 
     public static class JsonUtility
     {
         public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj, FieldResolver.Settings); }
-        public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, FieldResolver.Settings); }
     }
 }

@@ -1,7 +1,5 @@
-// Stand-in for Unity's UnityEngine.Social and UnityEngine.SocialPlatforms (headless engine stand-in): delegates to Social.Active, a local platform by default.
+// Stand-in for Unity's UnityEngine.Social and UnityEngine.SocialPlatforms (headless engine stand-in): delegates to Social.Active, which a platform sets when it is activated.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
@@ -29,31 +27,12 @@ namespace UnityEngine.SocialPlatforms
         void ShowLeaderboardUI();
     }
 
-    public class Local : ISocialPlatform, ILocalUser
+    /// <summary>The user before a platform is activated: not signed in.</summary>
+    class NoUser : ILocalUser
     {
-        class Achievement : IAchievement
-        {
-            public string id { get; set; }
-            public bool completed { get; set; }
-        }
-
-        readonly Dictionary<string, double> progress = new Dictionary<string, double>();
-        public ILocalUser localUser { get { return this; } }
-        public bool authenticated { get; private set; }
-        public string userName { get { return authenticated ? "Local User" : ""; } }
-        public void Authenticate(Action<bool> callback) { authenticated = true; if (callback != null) callback(true); }
-        public void ReportScore(long score, string board, Action<bool> callback) { Debug.Log("Social.ReportScore " + score + " " + board); if (callback != null) callback(authenticated); }
-        public void ReportProgress(string id, double value, Action<bool> callback)
-        {
-            if (authenticated) progress[id] = value;
-            if (callback != null) callback(authenticated);
-        }
-        public void LoadAchievements(Action<IAchievement[]> callback)
-        {
-            if (callback != null) callback(progress.Select(p => (IAchievement)new Achievement { id = p.Key, completed = p.Value >= 100 }).ToArray());
-        }
-        public void ShowAchievementsUI() { Debug.Log("Social.ShowAchievementsUI"); }
-        public void ShowLeaderboardUI() { Debug.Log("Social.ShowLeaderboardUI"); }
+        public bool authenticated { get { return false; } }
+        public string userName { get { return ""; } }
+        public void Authenticate(Action<bool> callback) { callback(false); }
     }
 }
 
@@ -61,9 +40,9 @@ namespace UnityEngine
 {
     public static class Social
     {
-        static ISocialPlatform active;
-        public static ISocialPlatform Active { get { return active ?? (active = new Local()); } set { active = value; } }
-        public static ILocalUser localUser { get { return Active.localUser; } }
+        static readonly ILocalUser noUser = new NoUser();
+        public static ISocialPlatform Active { get; set; }
+        public static ILocalUser localUser { get { return Active != null ? Active.localUser : noUser; } }
         public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
         public static void LoadAchievements(Action<IAchievement[]> callback) { Active.LoadAchievements(callback); }
