@@ -184,11 +184,10 @@ public class ServiceTests
     }
 
     [Fact]
-    public void NothingIsSentBeforeFacebookIsInitialized()
+    public void NothingIsSentBeforeFacebookIsInitialized()  // it initializes on the first frame
     {
         using (var s = new Session())
         {
-            typeof(Facebook.Unity.FB).GetProperty("IsInitialized").GetSetMethod(true).Invoke(null, new object[] { false });
             Assert.DoesNotContain("JEWEL_EARNED", During(s, () => Session.Find<AppEventManager>().SendAppEventJewelEarned(AppEventManager.EarnedBy.ETC, 1)));
         }
     }

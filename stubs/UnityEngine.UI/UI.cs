@@ -75,7 +75,5 @@ namespace UnityEngine.UI
         public Vector2 cellSize = new Vector2(100, 100);
     }
 
-    public class CanvasScaler : MonoBehaviour
-    {
-    }
+    public class CanvasScaler : MonoBehaviour { }
 }
