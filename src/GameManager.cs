@@ -220,10 +220,10 @@ public class GameManager : MonoSingleton<GameManager> {
 
             var eff = Instantiate(EffStarOn, ObjTierStar[tier].transform);
             eff.transform.localPosition = Vector3.zero;
+            // Timed so the effect goes even when ProcessBonusTime stops this coroutine.
+            Destroy(eff, 1f);
 
             yield return new WaitForSeconds(1f);
-
-            Destroy(eff);
         }
         else if(tier < 6){
             foreach(var star in ObjTierStar){
@@ -233,10 +233,9 @@ public class GameManager : MonoSingleton<GameManager> {
 
             var eff = Instantiate(EffCrownOn, ObjTierCrown[tier % 3].transform);
             eff.transform.localPosition = Vector3.zero;
+            Destroy(eff, 1f);
 
             yield return new WaitForSeconds(1f);
-
-            Destroy(eff);
         }
 
         yield return new WaitForSeconds(2f);

@@ -43,9 +43,9 @@ public class GameServerLogManager : MonoBehaviour {
         {
             Debug.Log("advertisingId " + advertisingId + " " + trackingEnabled + " " + error);
             AdvertisingID = advertisingId;
+            StartCoroutine(connectGameServer(true));
         });
 
-        StartCoroutine(connectGameServer(true));
         AppsFlyer.setAppsFlyerKey("APPSFLYER_DEV_KEY");
         AppsFlyer.setAppID("APPSFLYER_APP_ID");
         AppsFlyer.init("APPSFLYER_DEV_KEY");

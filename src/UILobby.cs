@@ -88,6 +88,7 @@ public class UILobby : MonoBehaviour
 
         // Starts lowered: list scrolling off, tile picker shown.
         scrollRectMusic.enabled = false;
+        scrollRectLike.enabled = false;
         objTileContent.SetActive(true);
         objSelectFrame.SetActive(true);
         objSelectedTile.SetActive(false);
@@ -219,6 +220,7 @@ public class UILobby : MonoBehaviour
         // State changes immediately while the tweens run over durationOfMove.
         isTopOfMusicPanel = !isDown;
         scrollRectMusic.enabled = !isDown;
+        scrollRectLike.enabled = !isDown;
         objTileContent.SetActive(isDown);
         objSelectFrame.SetActive(isDown);
         objSelectedTile.SetActive(!isDown);
@@ -281,8 +283,8 @@ public class UILobby : MonoBehaviour
     }
 
     /// <summary>
-    /// Same as ScrollUpOrDownRects, but toggles the like list's scrolling. The select button and
-    /// arrow group are left as they are.
+    /// Same as ScrollUpOrDownRects, toggling both lists' scrolling. The select button and arrow
+    /// group are left as they are.
     /// </summary>
     public void ScrollUpOrDownRectsLike(bool isDown)
     {
@@ -300,6 +302,7 @@ public class UILobby : MonoBehaviour
         }
 
         isTopOfMusicPanel = !isDown;
+        scrollRectMusic.enabled = !isDown;
         scrollRectLike.enabled = !isDown;
         objTileContent.SetActive(isDown);
         objSelectFrame.SetActive(isDown);

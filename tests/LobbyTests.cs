@@ -172,17 +172,17 @@ public class LobbyTests
         using (var s = new Session("Lobby"))
         {
             s.Run("wait 0.5");
-            Assert.Equal("-434 -434 320 -++++", Panels());
+            Assert.Equal("-434 -434 320 --+++", Panels());
             Drag(s, Lobby.scrollRectMusic, 400, 0, false);
-            Assert.Equal("-193 -434 570 -++++", Panels());
+            Assert.Equal("-193 -434 570 --+++", Panels());
             Drag(s, Lobby.scrollRectMusic, 400);
             Assert.Equal("-193 -193 570 ++---", Panels());
             Drag(s, Lobby.scrollRectMusic, -50, -30);
-            Assert.Equal("-434 -434 320 -++++", Panels());
+            Assert.Equal("-434 -434 320 --+++", Panels());
 
             s.Run("click ToggleLike", "wait 0.1");
             Drag(s, Lobby.scrollRectLike, 30, 25);
-            Assert.Equal("-193 -193 570 -+-++", Panels());
+            Assert.Equal("-193 -193 570 ++-++", Panels());
             Drag(s, Lobby.scrollRectLike, -200);
             Assert.Equal("-434 -434 320 --+++", Panels());
         }
@@ -197,7 +197,7 @@ public class LobbyTests
             var list = Lobby.scrollRectMusic;
             // Released below halfway (-313.5) without a flick it stays; a flick of 20 raises it.
             Drag(s, list, 120);
-            Assert.Equal("-314 -434 440 -++++", Panels());
+            Assert.Equal("-314 -434 440 --+++", Panels());
             Drag(s, list, 10, 20);
             Assert.Equal("-193 -193 570 ++---", Panels());
             // Scrolled inside the list, a drag down scrolls the list, not the panel.
@@ -206,7 +206,7 @@ public class LobbyTests
             Assert.Equal("-193 -193 570 ++---", Panels());
             list.normalizedPosition = new Vector2(0, 1);
             Drag(s, list, -130);
-            Assert.Equal("-434 -434 320 -++++", Panels());
+            Assert.Equal("-434 -434 320 --+++", Panels());
         }
     }
 

@@ -27,6 +27,7 @@ public sealed class Session : IDisposable
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Application.targetFrameRate = -1;
         AppEventManager.m_TempBox = new AppEventTempBox();
+        GameServerLogManager.AdvertisingID = null;
         foreach (var name in new[] { "doCrossPromotion", "doUpdatedInfo" })
             typeof(SceneLobby).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
         typeof(Facebook.Unity.FB).GetProperty("IsInitialized").GetSetMethod(true).Invoke(null, new object[] { false });

@@ -13,7 +13,7 @@ public class StartTests
             var lobby = s.Run("wait 1.1", "show");
             Assert.Contains("FB.Init", s.Log);
             Assert.Contains("STEP=01. App Launched", s.Log);
-            Assert.Contains("\"byEvent\":\"first\"", s.Log);
+            Assert.Contains("\"adId\":\"" + new System.Guid(SystemInfo.deviceUniqueIdentifier) + "\",\"byEvent\":\"first\"", s.Log);
             Assert.Contains("PlayGamesPlatform.Authenticate", s.Log);
             Assert.Contains("scene: Lobby", lobby);
             Assert.Contains("textTitle: Ode to Joy", lobby);

@@ -24,7 +24,7 @@ namespace UnityEngine
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback callback)
         {
             string id = new Guid(SystemInfo.deviceUniqueIdentifier).ToString();
-            callback(id, true, "");
+            Engine.NextFrame(() => callback(id, true, ""));
             return true;
         }
 

@@ -20,7 +20,7 @@ namespace UnityEngine
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name; }
 
-        public static void Destroy(Object obj, float t = 0f) { if (obj) Engine.pendingDestroy.Add(obj); }
+        public static void Destroy(Object obj, float t = 0f) { if (obj && t > 0) Engine.NextFrame(() => Destroy(obj, t - Time.deltaTime)); else if (obj) Engine.pendingDestroy.Add(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {
             var go = obj as GameObject ?? (obj as Component)?.gameObject;
