@@ -76,7 +76,7 @@ public class GameManager : MonoSingleton<GameManager> {
         ++MonoSingleton<PlayerDataManager>.Inst.PlayCountForInterstitialAd;
         ++AppEventManager.m_TempBox.sessionGamePlayCount;
         MonoSingleton<AppEventManager>.Inst.SendAppEventGameStarted(MonoSingleton<SongParser>.Inst.curMusic.musicTitle, MonoSingleton<SongParser>.Inst.curMusic.index + 1);
-        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(9, -1, "N/A", -1);
+        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._98GameStarted);
 
         // Six chord rows are pre-spawned; with the blank row at i == -1 that makes seven rows in
         // all.

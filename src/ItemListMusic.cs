@@ -91,7 +91,7 @@ public class ItemListMusic : MonoBehaviour
         PlayerPrefsX.SetInt(MonoSingleton<AppEventManager>.Inst.KEY_UNLOCKED_SONGS_COUNT, ++AppEventManager.m_TempBox.UnlockedSongsCount);
 
         MonoSingleton<AppEventManager>.Inst.SendAppEventSongUnlocked(isUnlockForAd ? "AD" : "Jewel", isUnlockForAd ? 0 : music.price, music.musicTitle, music.index + 1, "Lobby");
-        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(7, music.index + 1, music.musicTitle, music.index + 1);
+        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._08FirstTimeUnlockSong, music.index + 1, music.musicTitle, music.index + 1);
 
         MonoSingleton<SongData>.Inst.SetLock(music.index, false);
         ShowLockState();

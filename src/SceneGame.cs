@@ -17,8 +17,8 @@ public class SceneGame : SceneClass
 
 	public override IEnumerator OnSceneShow()
 	{
-		// Launch funnel step 3 is sent each time the game scene shows.
-		MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel (3);
+		// The funnel's game play screen step is sent each time the game scene shows.
+		MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel ((int)AppEventManager.InitialLaunchFunnelSteps._04EnteredFirstGamePlayScreen);
 		return base.OnSceneShow();
 	}
 

@@ -52,14 +52,14 @@ public class SceneLobby : SceneClass
 		// visit.
 		PlayerPrefs.SetString ("PrevAppVersion", "1.3.0");
 
-		// Funnel step 6 when coming back from a game, step 1 otherwise.
+		// Back To Lobby when coming back from a game, First Game Screen otherwise.
 		if (MonoSingleton<SceneControlManager>.Inst.OldSceneType == SceneType.Game)
 		{
-			MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel (6);	
+			MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel ((int)AppEventManager.InitialLaunchFunnelSteps._07BackToLobby);	
 		}
 		else
 		{
-			MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel (1);	
+			MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel ((int)AppEventManager.InitialLaunchFunnelSteps._02FirstGameScreenIsDisplayed);	
 		}
 
 		// Restores the scroll positions saved in OnSceneHideStart.

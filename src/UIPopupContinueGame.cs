@@ -32,7 +32,7 @@ public class UIPopupContinueGame : Popup
 
 	private void Start ()
 	{
-		MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel (5, -1, "N/A", -1);
+		MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel ((int)AppEventManager.InitialLaunchFunnelSteps._06FirstPlayFinished);
 
 		adRewardReachedStep = AppEventManager.AdRewardReachedStep.Popup_Opened;
 

@@ -52,7 +52,7 @@ public class UIPopupGameResult : Popup
 	public void Start ()
 	{
 		MonoSingleton<AppEventManager>.Inst.SendAppEventGameEnded (Tier, Score, CurBPM, RetryCount, JewelCount, HighScore, MonoSingleton<SongParser>.Inst.curMusic.musicTitle, MonoSingleton<SongParser>.Inst.curMusic.index + 1);
-		MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel (10, -1, "N/A", -1);
+		MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel ((int)AppEventManager.InitialLaunchFunnelSteps._99GameEnded);
 		MonoSingleton<PlayerDataManager> .Inst.SetPlayCount ();
 	}
 
@@ -366,7 +366,7 @@ public class UIPopupGameResult : Popup
 		
 		MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel
 		(
-			7, 
+			(int)AppEventManager.InitialLaunchFunnelSteps._08FirstTimeUnlockSong, 
 			MonoSingleton<SongData>.Inst.listMusic [selectedRecommendSongIndex].index + 1, 
 			MonoSingleton<SongData>.Inst.listMusic [selectedRecommendSongIndex].musicTitle, 
 			MonoSingleton<SongData>.Inst.listMusic [selectedRecommendSongIndex].index + 1
