@@ -225,21 +225,21 @@ public class AppEventManager : MonoSingleton<AppEventManager> {
 			AppEventCommonParam.ParamType.PLAYER_JEWEL_BALANCE_BEFORE_EVENT
 		};
 		
-		Dictionary<string, object> param_for_Premiere = new Dictionary<string, object>();
-		AppEventCommonParameters.SetCommonParamList( param_for_Premiere, paramTypeList );
+		Dictionary<string, object> param_for_AdReward = new Dictionary<string, object>();
+		AppEventCommonParameters.SetCommonParamList( param_for_AdReward, paramTypeList );
 		// Turns the enum name into a readable label, for example Song_Unlock becomes "Song
 		// Unlock".
-		param_for_Premiere["AD_PLACEMENT"] = GetLogTypeString(placement.ToString());
+		param_for_AdReward["AD_PLACEMENT"] = GetLogTypeString(placement.ToString());
 
 		// The summed value is 1 only when the ad completed, so the average over all steps reads as
 		// a conversion rate.
-		float premiereValue = step == AdRewardReachedStep.Completed ? 1 : 0;
+		float completedValue = step == AdRewardReachedStep.Completed ? 1 : 0;
 		// Steps are numbered from 1 so they sort in funnel order. For example,
 		// Clicked_ADWatching_Button (index 1) becomes "2. Clicked ADWatching Button".
-		param_for_Premiere["AD_COMPLETED_STEP_REACHED"] = string.Format("{0}. {1}", (int)(step+1), GetLogTypeString(step.ToString()));
+		param_for_AdReward["AD_COMPLETED_STEP_REACHED"] = string.Format("{0}. {1}", (int)(step+1), GetLogTypeString(step.ToString()));
 		
 		
-		SendAppEvent("AD_REWARD_CONVERSION_RATE", premiereValue, param_for_Premiere);
+		SendAppEvent("AD_REWARD_CONVERSION_RATE", completedValue, param_for_AdReward);
 	}
 	
 	/// <summary>
@@ -258,13 +258,13 @@ public class AppEventManager : MonoSingleton<AppEventManager> {
 			AppEventCommonParam.ParamType.PLAYER_JEWEL_BALANCE_BEFORE_EVENT
 		};
 		
-		Dictionary<string, object> param_for_Premiere = new Dictionary<string, object>();
-		AppEventCommonParameters.SetCommonParamList( param_for_Premiere, paramTypeList );
-		param_for_Premiere["AD_PLACEMENT"] = GetLogTypeString(placement.ToString());
+		Dictionary<string, object> param_for_AdReward = new Dictionary<string, object>();
+		AppEventCommonParameters.SetCommonParamList( param_for_AdReward, paramTypeList );
+		param_for_AdReward["AD_PLACEMENT"] = GetLogTypeString(placement.ToString());
 
 		
 		// There is no value to sum, so only the count of occurrences is recorded.
-		SendAppEvent("AD_REWARD_WATCHING_COMPLETED", null, param_for_Premiere);
+		SendAppEvent("AD_REWARD_WATCHING_COMPLETED", null, param_for_AdReward);
 	}
 	
 	/// <summary>
@@ -285,11 +285,11 @@ public class AppEventManager : MonoSingleton<AppEventManager> {
 			AppEventCommonParam.ParamType.DID_PLAYER_EVER_WATCH_REWARD_AD
 		};
 		
-		Dictionary<string, object> param_for_Premiere = new Dictionary<string, object>();
-		AppEventCommonParameters.SetCommonParamList( param_for_Premiere, paramTypeList );
+		Dictionary<string, object> param_for_Interstitial = new Dictionary<string, object>();
+		AppEventCommonParameters.SetCommonParamList( param_for_Interstitial, paramTypeList );
 
 		
-		SendAppEvent("AD_INTERSTITIAL_WATCHING_COMPLETED", null, param_for_Premiere);
+		SendAppEvent("AD_INTERSTITIAL_WATCHING_COMPLETED", null, param_for_Interstitial);
 	}
 	
 	/// <summary>
@@ -310,11 +310,11 @@ public class AppEventManager : MonoSingleton<AppEventManager> {
 			AppEventCommonParam.ParamType.DID_PLAYER_EVER_WATCH_REWARD_AD
 		};
 		
-		Dictionary<string, object> param_for_Premiere = new Dictionary<string, object>();
-		AppEventCommonParameters.SetCommonParamList( param_for_Premiere, paramTypeList );
+		Dictionary<string, object> param_for_Interstitial = new Dictionary<string, object>();
+		AppEventCommonParameters.SetCommonParamList( param_for_Interstitial, paramTypeList );
 
 		
-		SendAppEvent("AD_INTERSTITIAL_WATCHING_STARTED", null, param_for_Premiere);
+		SendAppEvent("AD_INTERSTITIAL_WATCHING_STARTED", null, param_for_Interstitial);
 	}
 	
 	/// <summary>
@@ -336,11 +336,11 @@ public class AppEventManager : MonoSingleton<AppEventManager> {
 			AppEventCommonParam.ParamType.DID_PLAYER_EVER_WATCH_REWARD_AD
 		};
 		
-		Dictionary<string, object> param_for_Premiere = new Dictionary<string, object>();
-		AppEventCommonParameters.SetCommonParamList( param_for_Premiere, paramTypeList );
+		Dictionary<string, object> param_for_BannerClick = new Dictionary<string, object>();
+		AppEventCommonParameters.SetCommonParamList( param_for_BannerClick, paramTypeList );
 
 		
-		SendAppEvent("AD_BANNER_CLICKED", null, param_for_Premiere);
+		SendAppEvent("AD_BANNER_CLICKED", null, param_for_BannerClick);
 	}
 	
 	

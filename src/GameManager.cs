@@ -168,8 +168,8 @@ public class GameManager : MonoSingleton<GameManager> {
 
                         // Normal 모드일 때는 엔들리스 모드 돌입 X
                         if (gameMode == GameMode.Normal) {
-                            var UIJewelResult = MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupGameResult) as UIPopupGameResult;
-                            UIJewelResult.SetData( tier, curScore, savedJewel, (int)curBPM, retryCount);
+                            var popupResult = MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupGameResult) as UIPopupGameResult;
+                            popupResult.SetData( tier, curScore, savedJewel, (int)curBPM, retryCount);
                             MonoSingleton<SceneControlManager>.Inst.LoadScene(SceneType.Lobby);
                             yield break;
                         }
@@ -511,8 +511,8 @@ public class GameManager : MonoSingleton<GameManager> {
                 // 최고 기록 갱신 시 추가 보상
                 SaveJewel(10);
             }
-            var UIJewelResult = MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupGameResult) as UIPopupGameResult;
-            UIJewelResult.SetData( tier, curScore, savedJewel, (int)curBPM, retryCount);
+            var popupResult = MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupGameResult) as UIPopupGameResult;
+            popupResult.SetData( tier, curScore, savedJewel, (int)curBPM, retryCount);
             MonoSingleton<SceneControlManager>.Inst.LoadScene(SceneType.Lobby);
         }
     }

@@ -76,14 +76,14 @@ public class ItemListTile : MonoBehaviour
 	///<summary>
 	/// 타일 구매 완료
 	///</summary>
-	private void UnlockTile (bool isReviveForAd)
+	private void UnlockTile (bool isUnlockForAd)
 	{
 		// Ad unlocks report a price of 0. Names and numbers are 1-based, so index 0 uses
 		// "CAT_NAME_1" and number 1.
 		MonoSingleton<AppEventManager>.Inst.SendAppEventTileUnlocked
 		(
-			isReviveForAd ? "AD" : "Jewel", 
-			isReviveForAd ? 0 : MonoSingleton<TileData>.Inst.listTileSheetData [index].Price, 
+			isUnlockForAd ? "AD" : "Jewel", 
+			isUnlockForAd ? 0 : MonoSingleton<TileData>.Inst.listTileSheetData [index].Price, 
 			MonoSingleton<LocalizingStringManager>.Inst.GetLangValue ( "CAT_NAME_" + (index + 1).ToString ()), 
 			index + 1
 		);

@@ -16,18 +16,18 @@ public class SongData : MonoSingleton<SongData> {
 	private readonly string KEY_LIST_PLAY_COUNT = "ListPlayCount";
 	private readonly string KEY_LIST_LIKE = "ListLike";
 
-	private SongSheet songDatas;
+	private SongSheet songSheet;
 
 	public override void Awake() {
-		songDatas = Resources.Load<SongSheet>("SongSheet");
+		songSheet = Resources.Load<SongSheet>("SongSheet");
 
 		// SongSheet.dataArray must have an entry for every music file, matched by position.
 		for(int i = 0; i < listMusicFile.Count; i++) {
 			Music music = new Music();
 			music.index = i;
 			music.musicFile = listMusicFile[i];
-			music.price = songDatas.dataArray[i].Price;
-			music.IsLocked = songDatas.dataArray[i].Locked == 1 ? true : false;
+			music.price = songSheet.dataArray[i].Price;
+			music.IsLocked = songSheet.dataArray[i].Locked == 1 ? true : false;
 			music.playCount = 0;
 
 			// Localization keys are 1-based: song index 0 reads SONG_TITLE_1.

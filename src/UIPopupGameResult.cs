@@ -349,7 +349,7 @@ public class UIPopupGameResult : Popup
 	///<summary>
 	/// 음악 구매 완료
 	///</summary>
-	private void UnlockRecommendSongMusic (bool isReviveForAd)
+	private void UnlockRecommendSongMusic (bool isUnlockForAd)
 	{
 		string keyUnlockSongsCount = MonoSingleton<AppEventManager>.Inst.KEY_UNLOCKED_SONGS_COUNT;
 		// The pre-increment stores the new count: 3 becomes 4 before it is saved.
@@ -357,8 +357,8 @@ public class UIPopupGameResult : Popup
 
 		MonoSingleton<AppEventManager>.Inst.SendAppEventSongUnlocked
 		(
-			isReviveForAd ? "AD" : "Jewel", 
-			isReviveForAd ? 0 : MonoSingleton<SongData>.Inst.listMusic [selectedRecommendSongIndex].price, 
+			isUnlockForAd ? "AD" : "Jewel", 
+			isUnlockForAd ? 0 : MonoSingleton<SongData>.Inst.listMusic [selectedRecommendSongIndex].price, 
 			MonoSingleton<SongData>.Inst.listMusic [selectedRecommendSongIndex].musicTitle, 
 			MonoSingleton<SongData>.Inst.listMusic [selectedRecommendSongIndex].index + 1,
 			"In-game"

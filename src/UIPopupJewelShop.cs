@@ -34,11 +34,11 @@ public class UIPopupJewelShop : Popup
         {
             // Store product i is paired with itemNormal[i]. A null product leaves that label's
             // price text as set in the scene.
-            Product proudct = MonoSingleton<IAPManager>.Inst.GetProduct(i);
+            Product product = MonoSingleton<IAPManager>.Inst.GetProduct(i);
 
-            if (proudct != null)
+            if (product != null)
             {
-                itemNormal[i].textJewelPrice.text = MonoSingleton<IAPManager>.Inst.GetPrettyLocalizedPriceString(proudct.metadata.localizedPriceString);
+                itemNormal[i].textJewelPrice.text = MonoSingleton<IAPManager>.Inst.GetPrettyLocalizedPriceString(product.metadata.localizedPriceString);
             }
         }
     }

@@ -34,20 +34,20 @@ public class UITileSelector : MonoBehaviour
 	private Vector3 ScaleUnselected = new Vector3(0.6f, 0.6f, 0.6f);
 	void Start ()
 	{
-		int bttlLength = MonoSingleton<TileData>.Inst.listTileSheetData.Count;
-		tiles = new GameObject[bttlLength];
+		int tileCount = MonoSingleton<TileData>.Inst.listTileSheetData.Count;
+		tiles = new GameObject[tileCount];
 		
         for (int i = 0; i < MonoSingleton<TileData>.Inst.listTileSheetData.Count; ++i)
         {
-        	GameObject tmp = (GameObject)Instantiate(PrefabListTile);
-			tmp.transform.SetParent(panel.transform, false);
-			tmp.transform.localPosition = new Vector3(i * 200, 84, 0);
-        	tmp.GetComponent<ItemListTile>().index = i;
-        	tmp.name = i.ToString();
-        	tiles[i] = tmp;
+        	GameObject tile = Instantiate(PrefabListTile);
+			tile.transform.SetParent(panel.transform, false);
+			tile.transform.localPosition = new Vector3(i * 200, 84, 0);
+        	tile.GetComponent<ItemListTile>().index = i;
+        	tile.name = i.ToString();
+        	tiles[i] = tile;
         }
 		
-		bttnLength = bttlLength;
+		bttnLength = tileCount;
 		distance = new float[bttnLength];
 		distReposition = new float[bttnLength];
 		
