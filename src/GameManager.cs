@@ -528,8 +528,7 @@ public class GameManager : MonoSingleton<GameManager> {
         foreach (Transform obj in tileRowContainer) {
             last = obj.GetComponent<TileRow>();
             // Finds the child whose row equals clearRow; last ends as null when none matches.
-            if(last != null && obj.GetComponent<TileRow>().currentRow == clearRow) {
-                last = obj.GetComponent<TileRow>();
+            if(last != null && last.currentRow == clearRow) {
                 break;
             }
             last = null;
@@ -572,8 +571,7 @@ public class GameManager : MonoSingleton<GameManager> {
         TileRow last = null;
         foreach (Transform obj in tileRowContainer) {
             last = obj.GetComponent<TileRow>();
-            if(last != null && obj.GetComponent<TileRow>().currentRow == clearRow) {
-                last = obj.GetComponent<TileRow>();
+            if(last != null && last.currentRow == clearRow) {
                 break;
             }
             last = null;

@@ -55,7 +55,6 @@ public class GameServerLogManager : MonoBehaviour {
     {
         if (pause == false)
             StartCoroutine(connectGameServer(false));
-        else { }
     }
 
     IEnumerator connectGameServer(bool isAppStart)

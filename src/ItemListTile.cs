@@ -19,7 +19,7 @@ public class ItemListTile : MonoBehaviour
 	{		
 		// The new badge shows only while the player flag is set, and never on the first six tiles
 		// (index 0–5).
-		NewBadge.SetActive ((MonoSingleton<PlayerDataManager>.Inst.ShowNewBadge && index >= 6) ? true : false);
+		NewBadge.SetActive (MonoSingleton<PlayerDataManager>.Inst.ShowNewBadge && index >= 6);
 		ImageTile.sprite = MonoSingleton<TileData>.Inst.listLobbyTileSprite [index];
 
 		ChangeLockType (MonoSingleton<TileData>.Inst.listTileSheetData [index].LockType);

@@ -52,7 +52,7 @@ public class PlayerDataManager : MonoSingleton<PlayerDataManager>
         SoundManager.Instance.offTheSFX = !IsOnSoundEffect;
 
         TotalPlayCount = PlayerPrefsX.GetInt(KEY_PLAY_COUNT, 0);
-        IsFirstPlayer = PlayerPrefsX.GetInt(KEY_FIRST_PLAY, 1) == 1 ? true : false;
+        IsFirstPlayer = PlayerPrefsX.GetInt(KEY_FIRST_PLAY, 1) == 1;
         IsFirstSession = IsFirstPlayer;
         MarkFirstPlay();
 

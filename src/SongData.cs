@@ -27,7 +27,7 @@ public class SongData : MonoSingleton<SongData> {
 			music.index = i;
 			music.musicFile = listMusicFile[i];
 			music.price = songSheet.dataArray[i].Price;
-			music.IsLocked = songSheet.dataArray[i].Locked == 1 ? true : false;
+			music.IsLocked = songSheet.dataArray[i].Locked == 1;
 			music.playCount = 0;
 
 			// Localization keys are 1-based: song index 0 reads SONG_TITLE_1.

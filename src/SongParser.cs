@@ -97,7 +97,7 @@ public class SongParser : MonoSingleton<SongParser>{
             {
                 // One extra single-key slot is added to the length, e.g. 30.0 + 0.25 = 30.25, so
                 // the last row lands inside the loop.
-                durationOfSong = RoundNumber(track["duration"].AsFloat + singleKeyDuration * 1);
+                durationOfSong = RoundNumber(track["duration"].AsFloat + singleKeyDuration);
 
                 List<Note> notes = new List<Note>();
 
@@ -149,7 +149,7 @@ public class SongParser : MonoSingleton<SongParser>{
 
                     // The tile length is counted in single-key slots: a 0.75 duration at 0.25
                     // gives 3, and 0.1 rounds to 0.
-                    int sizeOfTile = (int)RoundNumber(notes[i].Duration / (singleKeyDuration));
+                    int sizeOfTile = (int)RoundNumber(notes[i].Duration / singleKeyDuration);
 
                     // "D0" and "F0" open a double tile. Its notes are split at random between two
                     // rows that are two apart, e.g. 1 and 3.

@@ -249,7 +249,7 @@ public class Tile : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
             {
                 // Each note plays once its BPM-adjusted offset from the tile start has passed
                 // since the press. The indices already played keep any note from repeating.
-                var firstKeyTiming = (double)(currentRow * MonoSingleton<GameManager>.Inst.IntervalOfCreatingTime) - (MonoSingleton<GameManager>.Inst.ChangeIntervalForCurBPM(MonoSingleton<SongParser>.Inst.durationOfSong) * this.tileLoopValue);
+                var firstKeyTiming = (currentRow * MonoSingleton<GameManager>.Inst.IntervalOfCreatingTime) - (MonoSingleton<GameManager>.Inst.ChangeIntervalForCurBPM(MonoSingleton<SongParser>.Inst.durationOfSong) * this.tileLoopValue);
                 if (MonoSingleton<GameManager>.Inst.ChangeIntervalForCurBPM(notes[i].Time) - firstKeyTiming <= MonoSingleton<GameManager>.Inst.currentTime - this.PressedTime && !playedNoteIndex.Contains(i)) 
                 {
                     SoundSFX.Play(notes[i].Key);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine.UI;
 
 /// <summary>
@@ -73,7 +74,7 @@ public class UIPopupGameResult : Popup
 		
 		textMusicName.text = (MonoSingleton<SongParser> .Inst.curMusic.index + 1).ToString () + ". " + MonoSingleton<SongParser> .Inst.curMusic.musicTitle;
 		textBestScore.text = MonoSingleton<LocalizingStringManager>.Inst.GetLangValue ("INFO_BEST_SCORE_HEADER") + " " + HighScore.ToString ();
-		iconNewBest.SetActive ((HighScore < score) ? true : false);
+		iconNewBest.SetActive (HighScore < score);
 
 		StartCoroutine (NumberAnimation (textScore, score));
 		StartCoroutine (NumberAnimation (textRewardJewel, jewelCount, "+"));
@@ -117,9 +118,9 @@ public class UIPopupGameResult : Popup
 	
 	private void SetRecommendSong ()
 	{
-		System.Collections.Generic.List<int> listCanBuySongIndex = new System.Collections.Generic.List<int>();
-		System.Collections.Generic.List<int> listCanUnlockSongIndex = new System.Collections.Generic.List<int>();
-		System.Collections.Generic.List<int> listFreeSongIndex = new System.Collections.Generic.List<int>();
+		List<int> listCanBuySongIndex = new List<int>();
+		List<int> listCanUnlockSongIndex = new List<int>();
+		List<int> listFreeSongIndex = new List<int>();
 
 		Music mus;
 		

@@ -58,7 +58,7 @@ public class UITileSelector : MonoBehaviour
 		// The panel moves opposite to the tile index. Index 3 with a step of 200 gives x = -600.
 		panel.anchoredPosition = new Vector2(MonoSingleton<PlayerDataManager>.Inst.TileIndex * -bttnDistance, 0);
 		
-		selectedTileIndex = (int)MonoSingleton<PlayerDataManager>.Inst.TileIndex;
+		selectedTileIndex = MonoSingleton<PlayerDataManager>.Inst.TileIndex;
 		imgSelectedTile.sprite = MonoSingleton<TileData>.Inst.listLobbyTileSprite[selectedTileIndex];
 		MonoSingleton<LocalizingStringManager>.Inst.SetFont(textSelectedTileName);
 		textSelectedTileName.text = MonoSingleton<LocalizingStringManager>.Inst.GetLangValue("CAT_NAME_" + (selectedTileIndex + 1));
